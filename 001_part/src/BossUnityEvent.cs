@@ -1,0 +1,8 @@
+using System;
+using UnityEngine.Events;
+
+[Serializable]
+public class BossUnityEvent : UnityEvent<BossEnemy>
+{
+        
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Placeholder slot type that adds nothing to SaveSlotObject.
+/// </summary>
+public class EmptySaveSlot : SaveSlotObject
+{
+
+}

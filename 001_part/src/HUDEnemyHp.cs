@@ -1,0 +1,63 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class HUDEnemyHp : MonoBehaviour
+{
+	[SerializeField] private GameObject _enemyHpInfoGroup;
+	[SerializeField] private Slider _lifeSlider;
+	[SerializeField] private Text _enemyName;
+	[SerializeField] private Image _enemyIcon;
+	[SerializeField] private Sprite _defaultIcon;
+	[SerializeField] private float _changeHpSpeed = 3f;
+	public VoidGameEvent OnStartShowHpBar;
+
+	public void SetupAndShow(EnemyBase enemyBase)
+	{
+		// Listeners are added on every call and none are removed here.
+		enemyBase.GetDamageableBehaviour().OnHpChange.Register(OnLifeChange);
+		
+		enemyBase.GetDamageableBehaviour().OnDie.Register((info) => OnEnemyKilled());
+
+		_lifeSlider.minValue = _lifeSlider.value = 0f;
+		// The bar scales to max hp and starts at zero, then fills to the current hp.
+		_lifeSlider.maxValue = enemyBase.GetDamageableBehaviour().MaxHp;
+
+		_enemyName.text = enemyBase.Profile.FantasyName.ToUpper();
+		_enemyIcon.sprite = _defaultIcon;
+		ShowEnemyHp(enemyBase);
+	}
+
+	private void ShowEnemyHp(EnemyBase enemyBase)
+	{
+		_enemyHpInfoGroup.SetActive(true);
+		OnStartShowHpBar.Trigger();
+
+		StartCoroutine(ProcessLifeChange(enemyBase.GetDamageableBehaviour().Hp));
+	}
+	private void OnLifeChange(int currenLife)
+	{
+		// Only the latest hp target is tweened; earlier tweens are stopped.
+		StopAllCoroutines();
+		StartCoroutine(ProcessLifeChange(currenLife));
+	}
+
+	private IEnumerator ProcessLifeChange(int currenLife)
+	{
+		// Ends only when the value equals the target exactly.
+		while (_lifeSlider.value != currenLife)
+		{
+			yield return new WaitForEndOfFrame();
+			_lifeSlider.value = iTween.FloatUpdate(_lifeSlider.value, currenLife, _changeHpSpeed);
+		}
+	}
+
+	private void OnEnemyKilled()
+	{
+		// Stops tweens so the hidden bar is not updated further.
+		StopAllCoroutines();
+		
+		_enemyHpInfoGroup.SetActive(false);
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "UILayerDefinition", menuName = "CustomScriptables/UI/LayerDefinition")]
+public class UILayerDefinition : CustomScriptableObject
+{
+    public GameObject LayerPrefab;
+}
