@@ -1,4 +1,66 @@
+using System.Collections.Generic;
+using IxvoTec;
 using UnityEngine;
+
+/// <summary>
+/// Asset event raised with a caller. Registered listeners hear it first, in the order they were
+/// added, then the code registered on AfterExecute.
+/// </summary>
+[CreateAssetMenu(fileName = "GlobalEvent", menuName = "GlobalEvent/CreateGlobalEvent")]
+public class GlobalEvent : CustomScriptableObject
+{
+    private readonly List<GlobalEventListener> _listeners = new List<GlobalEventListener>();
+    private readonly EventSlot<GlobalEventInfo> _afterExecute = new EventSlot<GlobalEventInfo>();
+
+    public IEventRegister<GlobalEventInfo> AfterExecute => _afterExecute;
+
+    protected virtual void OnEnable()
+    {
+    }
+
+    [InspectorButton]
+    public void SelfTrigger()
+    {
+        Trigger(this);
+    }
+
+    public virtual void Trigger(object caller)
+    {
+        OnTriggerLogic(caller);
+    }
+
+    protected virtual void OnTriggerLogic(object caller)
+    {
+        var info = new GlobalEventInfo(this, caller);
+        foreach (var listener in _listeners.ToArray())
+            listener.OnEventRaised(info);
+        _afterExecute.Trigger(info);
+    }
+
+    public void AddListener(GlobalEventListener listener)
+    {
+        if (!_listeners.Contains(listener))
+            _listeners.Add(listener);
+    }
+
+    public void RemoveListener(GlobalEventListener listener)
+    {
+        _listeners.Remove(listener);
+    }
+
+    /// <summary>
+    /// A new event raised whenever this one or the other is raised, with the same caller.
+    /// </summary>
+    public GlobalEvent Union(GlobalEvent other)
+    {
+        var union = CreateInstance<GlobalEvent>();
+        union.name = name + "+" + (other != null ? other.name : "");
+        AfterExecute.Register(info => union.Trigger(info.Caller));
+        if (other != null)
+            other.AfterExecute.Register(info => union.Trigger(info.Caller));
+        return union;
+    }
+}
 
 
 [CreateAssetMenu(fileName = "CondicionalGlobalEvent", menuName = "GlobalEvent/CreateCondicionalGlobalEvent")]
@@ -7,7 +69,7 @@ public class CondicionalGlobalEvent : GlobalEvent
     [SerializeField] protected BooleanGlobalEvent _condicion;
 
     // When receive an caller
-    public virtual void Trigger(object caller)
+    public override void Trigger(object caller)
     {
         // Notifies only while the linked flag is active.
         if (!_condicion.IsActivate())

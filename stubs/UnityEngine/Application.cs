@@ -44,7 +44,7 @@ namespace UnityEngine
 
         public static event Action quitting;
 
-        public static bool isPlaying { get; internal set; }
+        public static bool isPlaying { get; internal set; } = true;
 
         public static bool isEditor => false;
 

@@ -154,6 +154,18 @@ namespace UnityEngine
             return go;
         }
 
+        /// <summary>An asset as Unity loads it: its serialized fields are set (by setup) before Awake and OnEnable run.</summary>
+        public static T NewAsset<T>(Action<T> setup = null) where T : ScriptableObject
+        {
+            var asset = (T)Activator.CreateInstance(typeof(T), true);
+            asset.name = typeof(T).Name;
+            Serializer.FillDefaults(asset);
+            setup?.Invoke(asset);
+            RegisterScriptableObject(asset);
+            asset.Load();
+            return asset;
+        }
+
         /// <summary>Destroys everything and resets the clocks, for a fresh run in the same process.</summary>
         public static void Reset()
         {

@@ -94,4 +94,49 @@ namespace IxvoTec
             return m_deadCall();
         }
     }
+    public class DelegateEventListener<T, J, K> : IEventListener<T, J, K>
+    {
+        System.Action<T, J, K> m_calback;
+        System.Func<bool> m_deadCall;
+
+        public DelegateEventListener(System.Action<T, J, K> callback, Func<bool> deadCall)
+        {
+            m_calback = callback;
+            m_deadCall = deadCall;
+        }
+        public DelegateEventListener(System.Action<T, J, K> callback) : this(callback, () => { return false; })
+        {
+        }
+        public void Call(T arg1, J arg2, K arg3)
+        {
+            m_calback(arg1, arg2, arg3);
+        }
+        public bool IsDead()
+        {
+            return m_deadCall();
+        }
+    }
+
+    public class DelegateEventListener<T, J, K, W> : IEventListener<T, J, K, W>
+    {
+        System.Action<T, J, K, W> m_calback;
+        System.Func<bool> m_deadCall;
+
+        public DelegateEventListener(System.Action<T, J, K, W> callback, Func<bool> deadCall)
+        {
+            m_calback = callback;
+            m_deadCall = deadCall;
+        }
+        public DelegateEventListener(System.Action<T, J, K, W> callback) : this(callback, () => { return false; })
+        {
+        }
+        public void Call(T arg1, J arg2, K arg3, W arg4)
+        {
+            m_calback(arg1, arg2, arg3, arg4);
+        }
+        public bool IsDead()
+        {
+            return m_deadCall();
+        }
+    }
 }

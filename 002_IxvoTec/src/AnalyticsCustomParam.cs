@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// One named parameter of an analytics event.
+/// </summary>
+[Serializable]
+public class AnalyticsCustomParam
+{
+    public string Key;
+    public string Value;
+}

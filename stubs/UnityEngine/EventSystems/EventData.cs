@@ -1,0 +1,146 @@
+// Stand-in for UnityEngine.EventSystems' event data (Unity is not available here): AbstractEventData, BaseEventData,
+// PointerEventData, AxisEventData and MoveDirection. No raycasting happens here, so the host fills the pointer fields.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class AbstractEventData
+    {
+        protected bool m_Used;
+
+        public virtual void Reset() => m_Used = false;
+
+        public virtual void Use() => m_Used = true;
+
+        public virtual bool used => m_Used;
+    }
+
+    public class BaseEventData : AbstractEventData
+    {
+        private readonly EventSystem m_EventSystem;
+
+        public BaseEventData(EventSystem eventSystem)
+        {
+            m_EventSystem = eventSystem;
+        }
+
+        public BaseInputModule currentInputModule => m_EventSystem != null ? m_EventSystem.currentInputModule : null;
+
+        // The event system's selection; setting it selects through the event system with this data.
+        public GameObject selectedObject
+        {
+            get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
+            set
+            {
+                if (m_EventSystem != null)
+                    m_EventSystem.SetSelectedGameObject(value, this);
+            }
+        }
+    }
+
+    public enum MoveDirection
+    {
+        Left = 0,
+        Up = 1,
+        Right = 2,
+        Down = 3,
+        None = 4
+    }
+
+    public class AxisEventData : BaseEventData
+    {
+        public AxisEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+            moveVector = Vector2.zero;
+            moveDir = MoveDirection.None;
+        }
+
+        public Vector2 moveVector { get; set; }
+
+        public MoveDirection moveDir { get; set; }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton
+        {
+            Left = 0,
+            Right = 1,
+            Middle = 2
+        }
+
+        public enum FramePressState
+        {
+            Pressed,
+            Released,
+            PressedAndReleased,
+            NotChanged
+        }
+
+        private GameObject m_PointerPress;
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+            eligibleForClick = false;
+            pointerId = -1;
+            position = Vector2.zero;
+            delta = Vector2.zero;
+            pressPosition = Vector2.zero;
+            clickTime = 0f;
+            clickCount = 0;
+            scrollDelta = Vector2.zero;
+            useDragThreshold = true;
+            dragging = false;
+            button = InputButton.Left;
+        }
+
+        public List<GameObject> hovered = new List<GameObject>();
+
+        public GameObject pointerEnter { get; set; }
+
+        public GameObject lastPress { get; private set; }
+
+        public GameObject rawPointerPress { get; set; }
+
+        public GameObject pointerDrag { get; set; }
+
+        public bool eligibleForClick { get; set; }
+
+        public int pointerId { get; set; }
+
+        public Vector2 position { get; set; }
+
+        public Vector2 delta { get; set; }
+
+        public Vector2 pressPosition { get; set; }
+
+        public float clickTime { get; set; }
+
+        public int clickCount { get; set; }
+
+        public Vector2 scrollDelta { get; set; }
+
+        public bool useDragThreshold { get; set; }
+
+        public bool dragging { get; set; }
+
+        public InputButton button { get; set; }
+
+        // Setting a new press object remembers the previous one in lastPress.
+        public GameObject pointerPress
+        {
+            get => m_PointerPress;
+            set
+            {
+                if (m_PointerPress == value)
+                    return;
+                lastPress = m_PointerPress;
+                m_PointerPress = value;
+            }
+        }
+
+        public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
+
+        public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
+    }
+}

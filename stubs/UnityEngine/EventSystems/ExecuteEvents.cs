@@ -1,0 +1,125 @@
+// Stand-in for UnityEngine.EventSystems.ExecuteEvents (Unity is not available here): sends an event to the enabled
+// components of an active object that implement the handler interface; a handler's exception is logged, not thrown.
+// Hosts can trigger UI input with it, e.g. ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+        public static T ValidateEventData<T>(BaseEventData data) where T : class
+        {
+            if (!(data is T typed))
+                throw new ArgumentException("Invalid type: " + (data == null ? "null" : data.GetType().ToString()) + " passed to event expecting " + typeof(T));
+            return typed;
+        }
+
+        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } =
+            (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
+
+        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } =
+            (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
+
+        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } =
+            (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
+
+        public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } =
+            (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
+
+        public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } =
+            (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
+
+        public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag { get; } =
+            (h, d) => h.OnInitializePotentialDrag(ValidateEventData<PointerEventData>(d));
+
+        public static EventFunction<IBeginDragHandler> beginDragHandler { get; } =
+            (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
+
+        public static EventFunction<IDragHandler> dragHandler { get; } =
+            (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
+
+        public static EventFunction<IEndDragHandler> endDragHandler { get; } =
+            (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
+
+        public static EventFunction<IDropHandler> dropHandler { get; } =
+            (h, d) => h.OnDrop(ValidateEventData<PointerEventData>(d));
+
+        public static EventFunction<IScrollHandler> scrollHandler { get; } =
+            (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d));
+
+        public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler { get; } = (h, d) => h.OnUpdateSelected(d);
+
+        public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
+
+        public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
+
+        public static EventFunction<IMoveHandler> moveHandler { get; } =
+            (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));
+
+        public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
+
+        public static EventFunction<ICancelHandler> cancelHandler { get; } = (h, d) => h.OnCancel(d);
+
+        // The target's components that take events of type T now: enabled behaviours (or plain components) of an active object.
+        private static List<T> Handlers<T>(GameObject target) where T : IEventSystemHandler
+        {
+            var list = new List<T>();
+            if (target == null || !target.activeInHierarchy)
+                return list;
+            foreach (var component in target.GetComponents<Component>())
+            {
+                if (!(component is T handler))
+                    continue;
+                if (component is Behaviour b && !b.isActiveAndEnabled)
+                    continue;
+                list.Add(handler);
+            }
+            return list;
+        }
+
+        /// <summary>Calls functor on every handler of type T on the target; tells whether there was one.</summary>
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            var handlers = Handlers<T>(target);
+            foreach (var handler in handlers)
+            {
+                try
+                {
+                    functor(handler, eventData);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+            return handlers.Count > 0;
+        }
+
+        /// <summary>Sends the event to the first object, from root up through its parents, that can take it; returns that object.</summary>
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            for (var t = root != null ? root.transform : null; t != null; t = t.parent)
+            {
+                if (Execute(t.gameObject, eventData, callbackFunction))
+                    return t.gameObject;
+            }
+            return null;
+        }
+
+        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler => Handlers<T>(go).Count > 0;
+
+        /// <summary>The first object, from root up through its parents, with a handler of type T.</summary>
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (var t = root != null ? root.transform : null; t != null; t = t.parent)
+            {
+                if (CanHandleEvent<T>(t.gameObject))
+                    return t.gameObject;
+            }
+            return null;
+        }
+    }
+}
