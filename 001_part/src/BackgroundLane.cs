@@ -188,8 +188,8 @@ public class BackgroundLane : MonoBehaviour
                 return;
             // The position given here is set again in SetupObjectLane; both take the side from
             // SpawnPosition.
-            BackgroundObject thisObject = Create.Object(instanceObject: possibleObject,
-                                                                             pos: SpawnPosition == LaneSpawnPosition.Right ? GetRightPivotPosition() : GetLefttPivotPosition(),
+            BackgroundObject thisObject = Create.Object(reference: possibleObject,
+                                                                             position: SpawnPosition == LaneSpawnPosition.Right ? GetRightPivotPosition() : GetLefttPivotPosition(),
                                                                              rotation: transform.rotation,
                                                                              parent: null);
             SetupObjectLane(thisObject);

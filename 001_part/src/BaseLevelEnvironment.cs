@@ -84,6 +84,39 @@ public abstract class BaseLevelEnvironment : MonoBehaviour
 
     #region Protected Methods
 
+    /// <summary>
+    /// Sets the stage up once Setup has given it its data. Managers come before players so the
+    /// heroes created here get the environment's handlers; the HUD comes after them.
+    /// </summary>
+    public virtual void Build()
+    {
+        _save.Value.TryGetCurrentStorySave(out _currentSave);
+
+        SetupManagers();
+        SetupPlayers();
+        SetupArcadeMode();
+        SetupUI();
+        SpawnObjectOnBuildLevel();
+        PreloadPoolObjects();
+        PlayStartSounds();
+
+        OnStartLevel.Register(OnStartLevelLogic);
+        OnFinishLevel.Register(OnFinishLevelLogic);
+        OnEndLevel.Register(OnEndGame);
+
+        OnFinishSetupLevel.Trigger();
+        GetBaseLevelData().OnFinishSetupLevel.Trigger();
+    }
+
+    private void PlayStartSounds()
+    {
+        foreach (var soundConfig in GetBaseLevelData().StartSoundConfigs)
+        {
+            soundConfig.Initialize(gameObject);
+            _soundEvents.Add(soundConfig.Play());
+        }
+    }
+
     protected virtual HUDMediator SetupUI()
     {
         var hud = FindObjectOfType<HUDMediator>();
@@ -199,7 +232,7 @@ public abstract class BaseLevelEnvironment : MonoBehaviour
 
         if (_currentSave != null)
         {
-            // Player 2 always gets the other hero: when character 1 is chosen P1 is RacketBoy and
+            // Player 2 always gets the other hero: when character 0 is chosen P1 is RacketBoy and
             // P2 is RacketGirl, otherwise the reverse.
             currentCharacter = _currentSave.Player1Infos.CurrentCharacter;
 
@@ -210,9 +243,9 @@ public abstract class BaseLevelEnvironment : MonoBehaviour
         for (int i = 0; i < _playerNumbers; i++)
         {
             if (i == 0)
-                PlayerManager.CreateHeroPlayer(currentCharacter == 1 ? PlayerManager.Hero.RacketBoy : PlayerManager.Hero.RacketGirl).transform.position = AutoCorrectLevelLimits.Instance.P1InitialPosition.position;
+                PlayerManager.CreateHeroPlayer(currentCharacter == 0 ? PlayerManager.Hero.RacketBoy : PlayerManager.Hero.RacketGirl).transform.position = AutoCorrectLevelLimits.Instance.P1InitialPosition.position;
             else
-                PlayerManager.CreateHeroPlayer(currentCharacter == 1 ? PlayerManager.Hero.RacketGirl : PlayerManager.Hero.RacketBoy).transform.position = AutoCorrectLevelLimits.Instance.P2InitialPosition.position;
+                PlayerManager.CreateHeroPlayer(currentCharacter == 0 ? PlayerManager.Hero.RacketGirl : PlayerManager.Hero.RacketBoy).transform.position = AutoCorrectLevelLimits.Instance.P2InitialPosition.position;
         }
     }
 
@@ -339,6 +372,12 @@ public abstract class BaseLevelEnvironment : MonoBehaviour
         GetBaseLevelData().OnStartLevel.Trigger();
     }
 
+    private void OnFinishLevelLogic()
+    {
+        GetBaseLevelData().OnFinishLevel.Trigger();
+        GetBaseLevelData().Infos.OnSucessLevel.Trigger();
+    }
+
     #endregion
 
     #region Public Methods
@@ -350,10 +389,9 @@ public abstract class BaseLevelEnvironment : MonoBehaviour
 
         foreach (EventInstance instance in _soundEvents)
         {
-            // Stops the loop at the first invalid instance, so later sounds in the list keep
-            // playing.
+            // Invalid (already released) instances are skipped; the rest are still stopped.
             if (!instance.isValid())
-                return;
+                continue;
             instance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
         }
     }

@@ -14,12 +14,13 @@ public class BossSummonOnScreen : BossBaseSummonAction
 
     /// <summary>
     /// Counts summons that have spawned or been destroyed, depending on the finish mode. It is
-    /// never reset here.
+    /// reset at the start of each run.
     /// </summary>
     private int totalSummoned;
 
     protected override IEnumerator ExecuteAction(BossEnemy boss)
     {
+        totalSummoned = 0;
         foreach (var entry in entryPointsInfo)
         {
             var worldPos = entry.WorldPosition;

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 [CreateAssetMenu(fileName = "TeleportAction", menuName = "BossAction/Move/Teleport")]
 public class BossTeleportAction : BossAction

@@ -312,7 +312,7 @@ public class BuddyOwner : MonoBehaviour, IBuddyOwner
 
             case BuddyAttackControlType.RACKET:
 
-                _hero.Racket.OnRacket.Register(TryUseBuddyAttack, ()=>_hero.Profile.CurrentBuddy==null);
+                _hero.Racket.OnRacket.Register(racket => TryUseBuddyAttack(), ()=>_hero.Profile.CurrentBuddy==null);
 
                 break;
 

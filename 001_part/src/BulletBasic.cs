@@ -234,6 +234,7 @@ public class BulletBasic : WorldObject, IBullet
         }
 
         CopyValueFrom(bullet);
+        _onReset.Trigger(this);
     }
 
     protected virtual void CopyValueFrom(BulletBasic refe)

@@ -25,8 +25,8 @@ public class BulletManager : Singleton<BulletManager>
     [SerializeField] private BoolReactiveScriptable _canSpawnBulletsRS;
 
     /// <summary>
-    /// Returns false when no instance exists, so callers can skip the spawn gate instead of reading
-    /// through a null Instance.
+    /// Returns false when no instance or no flag exists, so callers can skip the spawn gate instead
+    /// of reading through a null.
     /// </summary>
     public static bool TryGetCanSpawnBulletRS(out BoolReactiveScriptable canSpawnBulletsRS)
     {
@@ -38,7 +38,7 @@ public class BulletManager : Singleton<BulletManager>
         
         canSpawnBulletsRS = Instance._canSpawnBulletsRS;
         
-        return true;
+        return canSpawnBulletsRS != null;
     }
 
 

@@ -76,6 +76,7 @@ public abstract class BulletPatternBase : MonoBehaviour, IBulletPattern
         
         // Stopping first keeps repeated starts from running two spawn loops at once.
         StopCoroutine(nameof(SpawnRoutine));
+        _onStart.Trigger(this);
         StartCoroutine(nameof(SpawnRoutine));
     }
 

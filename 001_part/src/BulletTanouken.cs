@@ -41,7 +41,7 @@ public class BulletTanouken : BulletBasic
     protected override void CopyValueFrom(BulletBasic refe)
     {
         base.CopyValueFrom(refe);
-        var tanoukenRefe = (BulletTanouken)refe;
+        var tanoukenRefe = refe as BulletTanouken;
 
         if (tanoukenRefe == null)
         {

@@ -41,7 +41,7 @@ public class CharacterVisual : VisualBase
     protected virtual void OnDamaged(DamageInfo damageInfo)
     {
         if (_blink && canBlink && gameObject.activeInHierarchy)
-            StartCoroutine("BlinkCoroutine");
+            Blink();
     }
     
     protected virtual void OnDie(DamageInfo damageInfo)

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using IxvoTec;
 using UnityEngine;
 
 public class CinematicObject : MonoBehaviour
@@ -247,10 +248,9 @@ public class CinematicObject : MonoBehaviour
         var jugadores = FindObjectsOfType<HeroController>().ToList();
         foreach (var jug in jugadores)
         {
-            // This returns on the first hero not in the Cinematic state, which also skips any
-            // heroes after it in the list.
+            // Heroes not in the Cinematic state are left as they are.
             if (jug.State != HeroController.HeroState.Cinematic)
-                return;
+                continue;
             if (_realeaseAtEnd)
                 jug.SetState(HeroController.HeroState.Normal);
             if (_auxTransform != null && _GrabPlayers)

@@ -32,7 +32,7 @@ public class CinematicTimeProgressInfo : GameTimeProgressExecution
 
         // With no prefab assigned, Instantiate fails here even though GetDuration treats that case
         // as 0.
-        CinematicObject cinematic = Instantiate(_cinematicPrefab);
+        CinematicObject cinematic = Object.Instantiate(_cinematicPrefab);
         cinematic.OnFinishCinematic.Register(OnFinishCinematic);
         // If the timeline ends first, a cinematic that is still running is finished by force. The
         // checks skip one that was already destroyed or is finishing.

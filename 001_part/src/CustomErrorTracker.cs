@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UnityEngine.Networking;
 using System.Collections.Generic;
 using System.Collections;
 using System.ComponentModel;

@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using Sirenix.OdinInspector;
 using UniRx;
 using UnityEngine;
-using UnityServiceLocator;
 
 public class DataService : Singleton<DataService>
 {

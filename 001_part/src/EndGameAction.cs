@@ -1,4 +1,3 @@
-using ES3Types;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "EndGameAction", menuName = "GlobalEvent/Levels/EndGameAction")]

@@ -71,7 +71,7 @@ public class EnemyShooter : EnemyBase
         FinishAttack();
     }
 
-    private void OnMotorMove()
+    private void OnMotorMove(IMotor motor)
     {
         // Speed is scaled by 10 and truncated to an integer. Example: a magnitude of 0.37 gives 3.
         OnMove.Setup((int)(_motor.GetVelocity().magnitude * 10));

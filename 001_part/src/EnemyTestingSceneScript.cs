@@ -57,6 +57,7 @@ public class EnemyTestingSceneScript : MonoBehaviour {
     private Text _inOutDelay;
     [SerializeField]
     private Text _outOutDelay;
+    [SerializeField]
     private GameLevelEnvironment _environment;
 
     private void Start() {
@@ -297,8 +298,8 @@ public class EnemyTestingSceneScript : MonoBehaviour {
         }
         
         _currentLevel = Instantiate(_environment);
-        _currentLevel.Build();
-        // The level starts one second after Build.
+        _currentLevel.Setup(_levels[_levelsDropdown.value - 1]);
+        // The level starts one second after Setup.
         Invoke("StartSelectedLevel", 1f);
     }
 

@@ -1,6 +1,4 @@
-using Sirenix.OdinInspector;
 using UnityEngine;
-using UnityServiceLocator;
 
 public class ExtraLifeObject : WorldObject
 {

@@ -23,6 +23,10 @@ public static class GameContextBuilder
             Debug.Log("Create SoundManager");
         if (Singleton<DataService>.Instance != null)
             Debug.Log("Create DataService");
+        if (Singleton<AnalyticsService>.Instance != null)
+            Debug.Log("Create AnalyticsService");
+        if (Singleton<AchievementsService>.Instance != null)
+            Debug.Log("Create AchievementsService");
         Debug.Log("[Finish Build GameContext]");
     }
 }

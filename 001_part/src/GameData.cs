@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ES3Types;
+using System.Linq;
 using UnityEngine;
 
 [Serializable]

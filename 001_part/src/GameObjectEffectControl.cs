@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ExternalPropertyAttributes;
 using UnityEngine;
-using WMG;
 
 public class GameObjectEffectControl : MonoBehaviour
 {

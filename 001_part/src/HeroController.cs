@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Serialization;
 using UniRx;
-using UnityEngine.Profiling;
 using Random = UnityEngine.Random;
 
 

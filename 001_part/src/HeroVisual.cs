@@ -46,7 +46,7 @@ public class HeroVisual : VisualBase
 
         // Charging is cleared here as well as in OnAttack, because a charge can end without
         // another attack input.
-        _hero.ChargeBehaviour.OnChargeEnd.Register(() => { _animator.SetBool("Charging", false); });
+        _hero.ChargeBehaviour.OnChargeEnd.Register((level, release) => { _animator.SetBool("Charging", false); });
 
         if (_dashEffect)
         {
@@ -64,7 +64,7 @@ public class HeroVisual : VisualBase
 
     public void OnDash(Vector2 pos)
     {
-        if (_hero.Dash.DashType == DashBehaviour.DashBehaviourType.WARP_ARROUND)
+        if (_hero.Dash.DashType == DashBehaviour.DashBehaviourType.DIRECIONAL_FORCE)
         {
             var e = _dashEffect.emission;
             e.enabled = true;
@@ -95,7 +95,7 @@ public class HeroVisual : VisualBase
 
     public void OnDashFinish()
     {
-        if (_hero.Dash.DashType == DashBehaviour.DashBehaviourType.WARP_ARROUND)
+        if (_hero.Dash.DashType == DashBehaviour.DashBehaviourType.DIRECIONAL_FORCE)
         {
             var e = _dashEffect.emission;
             e.enabled = false;

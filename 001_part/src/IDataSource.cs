@@ -1,6 +1,3 @@
-using ES3Internal;
-using ES3Types;
-using RSG;
 using UnityEngine;
 using Newtonsoft.Json;
 

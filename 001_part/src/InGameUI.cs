@@ -1,4 +1,3 @@
-using RewiredConsts;
 using UnityEngine;
 
 public class InGameUI : MonoBehaviour

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using Newtonsoft.Json;
-using Resources2DDL;
 using UnityEngine;
 
 public class JsonPersistenceSource : MonoBehaviour, IDataSource

@@ -1,4 +1,3 @@
-using Doozy.Engine.UI;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.Serialization;

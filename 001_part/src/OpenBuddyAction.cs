@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "OpenBuddyAction", menuName = "GlobalEvent/Buddies/OpenBuddyAction")]

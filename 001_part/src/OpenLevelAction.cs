@@ -1,4 +1,3 @@
-using ES3Types;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "OpenLevelAction", menuName = "GlobalEvent/Levels/OpenLevelAction")]

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velbevex.Saves;
 using Rewired;
 using UniRx;
 using UnityEngine;
-using ArrayExtension = Helpers.ArrayExtension;
 using Time = UnityEngine.Time;
 
 /// <summary>

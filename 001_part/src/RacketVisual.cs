@@ -1,4 +1,3 @@
-using Pixelplacement;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;

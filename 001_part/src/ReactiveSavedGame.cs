@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ES3Internal;
-using ES3Types;
 using Newtonsoft.Json;
 using UniRx;
 using UnityEngine;

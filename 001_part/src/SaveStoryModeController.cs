@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CustomEventSystem;
+using static CustomEventSystem;
 using UnityEngine;
 using UnityEngine.UI;
 

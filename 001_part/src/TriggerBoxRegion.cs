@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [RequireComponent(typeof(BoxCollider2D))]
-public class TriggerBoxRegion : CustomTrigger
+public class TriggerBoxRegion : TriggerColliderRegion
 {
     protected BoxCollider2D _collider;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [RequireComponent(typeof(CircleCollider2D))]
-public class TriggerCircleRegion : CustomTrigger
+public class TriggerCircleRegion : TriggerColliderRegion
 {
 	protected CircleCollider2D _collider;
     

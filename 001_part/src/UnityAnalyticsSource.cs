@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine.Analytics;
-using UnityEngine.Assertions;
-using UnityEngine.Networking;
 using UniRx.Async;
 
 public class UnityAnalyticsSource : IAnalyticsSource

@@ -12,6 +12,7 @@ public class VisualSimpleTrigger : VisualBase
     protected override void Awake()
     {
 		_trigger = GetComponent<CustomTrigger>();
+		_trigger.OnTrigger.Register(Callback);
 		
 
         base.Awake();

@@ -145,3 +145,99 @@ public class TilePathCurve
         };
     }
 }
+
+/// <summary>
+/// One object of a wave laid out in the editor as a child of the WaveCreator. Its world position is
+/// the tile position (the creator sits at the origin); the rotation is kept only when UseRotation is
+/// set. Draws its paths as gizmos.
+/// </summary>
+public class WaveCreatorTile : MonoBehaviour
+{
+    public SpawnSource Source;
+    public bool UseRotation;
+    public WaveCreatorTileValues Values = new WaveCreatorTileValues()
+    {
+        EntryPath = new TilePathCurve(),
+        MidPath = new TilePathCurve(),
+        EndPath = new TilePathCurve()
+    };
+
+    [HideInInspector]
+    public float MinDistanceToRenderGizmos = .1f;
+    [HideInInspector]
+    public bool ShowMovementLines = true;
+
+    /// <summary>
+    /// A tile without a source gives no data and is left out of the wave.
+    /// </summary>
+    public WaveTile ExtractTile()
+    {
+        if (Source == null)
+            return null;
+
+        return new WaveTile()
+        {
+            Source = Source,
+            OnStartEvent = Values.OnStartEvent,
+            OnFinishEvent = Values.OnFinishEvent,
+            TriggerToLeave = Values.TileTriggerToLeave,
+            OnlyMyTriggerToLeave = Values.OnlyTileTriggerToLeave,
+            TilePosition = transform.position,
+            Rotation = UseRotation ? new QuaternionNullable(transform.rotation) : new QuaternionNullable(),
+            EntryPath = Values.EntryPath.Clone(),
+            MidPath = Values.MidPath.Clone(),
+            EndPath = Values.EndPath.Clone()
+        };
+    }
+
+    public void SetupFromTile(WaveTile tile)
+    {
+        Source = tile.Source;
+        transform.position = tile.TilePosition;
+        UseRotation = tile.Rotation.HasValue;
+        transform.rotation = tile.Rotation.GetValueOrDefault(Quaternion.identity);
+        Values = new WaveCreatorTileValues()
+        {
+            EntryPath = tile.EntryPath.Clone(),
+            MidPath = tile.MidPath.Clone(),
+            EndPath = tile.EndPath.Clone(),
+            OnStartEvent = tile.OnStartEvent,
+            OnFinishEvent = tile.OnFinishEvent,
+            TileTriggerToLeave = tile.TriggerToLeave,
+            OnlyTileTriggerToLeave = tile.OnlyMyTriggerToLeave
+        };
+    }
+
+    /// <summary>
+    /// The entry path is drawn ending on the tile, the mid path from the tile and the end path from
+    /// where the mid path ends.
+    /// </summary>
+    private void OnDrawGizmos()
+    {
+        if (!ShowMovementLines)
+            return;
+
+        Vector3 position = transform.position;
+        if (Values.EntryPath.ValidPath)
+            DrawPath(Values.EntryPath.MoveConfig.Curve, position + Values.EntryPath.MoveConfig.Curve.DeltaEndPoint, Color.green);
+        if (Values.MidPath.ValidPath)
+            position = DrawPath(Values.MidPath.MoveConfig.Curve, position, Color.yellow);
+        if (Values.EndPath.ValidPath)
+            DrawPath(Values.EndPath.MoveConfig.Curve, position, Color.red);
+    }
+
+    private Vector3 DrawPath(PathCurve curve, Vector3 start, Color color)
+    {
+        Gizmos.color = color;
+        Vector3 lastSample = Vector3.zero;
+        Vector3 position = start;
+        float size = curve.Size;
+        for (float distance = MinDistanceToRenderGizmos; distance < size + MinDistanceToRenderGizmos; distance += MinDistanceToRenderGizmos)
+        {
+            Vector3 next = position + curve.GetPointByDistance(distance, ref lastSample);
+            Gizmos.DrawLine(position, next);
+            position = next;
+        }
+        return position;
+    }
+}

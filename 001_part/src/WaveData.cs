@@ -1,4 +1,3 @@
-using CognitionAsset;
 using UnityEngine;
 using UnityEngine.Events;
 

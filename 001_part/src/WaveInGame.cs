@@ -62,10 +62,13 @@ public class WaveInGame
                 continue;
 
             WaveObjects.Add(waveObject);
-            // Running turns false once every object has finished or been destroyed.
+            // Running turns false once every object has finished or been destroyed; the emptied
+            // wave is then destroyed, which raises its finish event.
             waveObject.OnFinishMove.Register(() =>
             {
                 WaveObjects.Remove(waveObject);
+                if (WaveObjects.Count == 0)
+                    Destroy();
             });
         }
 
@@ -127,9 +130,10 @@ public class WaveInGame
                 continue;
             }
             waveObject.StartWaveLogic();
-            // The start event fires once per object, on top of the one fired in the constructor.
-            OnStartEvent.Trigger();
         }
+        // Fires once more now that callers have registered, on top of the one fired in the
+        // constructor.
+        OnStartEvent.Trigger();
     }
 
     /// <summary>

@@ -265,7 +265,7 @@ public class WaveObject : MonoBehaviour, ICleanUp
     }
 
     /// <summary>
-    /// If nothing is left queued while a path runs, the walker is only resumed. Otherwise every
+    /// If nothing is left queued, the walker is only resumed. Otherwise every
     /// remaining path but the last is skipped.
     /// </summary>
     public void ExternalFinishSignal()
@@ -273,13 +273,11 @@ public class WaveObject : MonoBehaviour, ICleanUp
         if (_walker == null)
             return;
 
-        if (_currentPathCurve != null && PathList.Count == 0)
+        if (PathList.Count == 0)
         {
             _walker.Resume();
             return;
         }
-        // Last() throws on an empty queue, which this point can reach when no path has started
-        // yet.
         var lastPath = PathList.Last();
         PathList.Clear();
         MoveInPath(lastPath);

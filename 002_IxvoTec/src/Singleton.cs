@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// One live instance of T, kept across scenes. Instance finds it, or creates it from the
-/// Resources prefab named after T (a plain object when there is none). A second instance
-/// destroys itself on Awake.
+/// One live instance of T. Instance finds it in the scene, or creates it from the Resources
+/// prefab named after T (a plain object when there is none) and keeps what it creates across
+/// scenes. A second instance destroys itself on Awake.
 /// </summary>
 public abstract class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
@@ -22,6 +22,7 @@ public abstract class Singleton<T> : MonoBehaviour where T : MonoBehaviour
                 var prefab = Resources.Load<GameObject>(typeof(T).Name);
                 var created = prefab != null ? Instantiate(prefab) : new GameObject(typeof(T).Name);
                 created.name = typeof(T).Name;
+                DontDestroyOnLoad(created);
                 if (_instance == null)
                     _instance = created.GetComponent<T>() ?? created.AddComponent<T>();
             }
@@ -37,6 +38,5 @@ public abstract class Singleton<T> : MonoBehaviour where T : MonoBehaviour
             return;
         }
         _instance = this as T;
-        DontDestroyOnLoad(gameObject);
     }
 }

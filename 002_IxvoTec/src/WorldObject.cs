@@ -14,6 +14,7 @@ public class WorldObject : MonoBehaviour, IPoolComponent, ICleanUp
     public WorldObjectGameEvent OnForceDestroy = new WorldObjectGameEvent();
 
     protected bool _isApplicationQuitting;
+    protected bool _destroying;
 
     public string UID => _poolUID;
 
@@ -38,9 +39,10 @@ public class WorldObject : MonoBehaviour, IPoolComponent, ICleanUp
 
     public void DestroyThis()
     {
+        _destroying = true;
         OnDestroy.Setup(this);
         OnDestroy.Trigger();
-        Remove();
+        DestroyLogic();
     }
 
     public void DestroyThis(float delay)
@@ -55,12 +57,22 @@ public class WorldObject : MonoBehaviour, IPoolComponent, ICleanUp
 
     private IEnumerator DestroyAfter(float delay)
     {
+        _destroying = true;
         yield return new WaitForSeconds(delay);
         DestroyThis();
     }
 
+    /// <summary>
+    /// The removal DestroyThis ends with; subclasses add what happens as the object goes.
+    /// </summary>
+    protected virtual void DestroyLogic()
+    {
+        Remove();
+    }
+
     public virtual void ForceDestroy()
     {
+        _destroying = true;
         OnForceDestroy.Setup(this);
         OnForceDestroy.Trigger();
         Remove();
@@ -72,6 +84,7 @@ public class WorldObject : MonoBehaviour, IPoolComponent, ICleanUp
 
     private void Remove()
     {
+        _destroying = false;
         if (string.IsNullOrEmpty(_poolUID))
             Destroy(gameObject);
         else

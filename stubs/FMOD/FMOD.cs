@@ -36,6 +36,7 @@ namespace FMOD.Studio
         public string Path;
         public PLAYBACK_STATE State = PLAYBACK_STATE.STOPPED;
         public bool Released;
+        public Transform AttachedTo;
     }
 
     public struct EventInstance
@@ -97,6 +98,13 @@ namespace FMODUnity
             var instance = new EventInstance { _state = new EventState { Path = path } };
             _created.Add(instance);
             return instance;
+        }
+
+        /// <summary>Records the transform the instance follows (no 3D audio here).</summary>
+        public static void AttachInstanceToGameObject(EventInstance instance, Transform transform, Rigidbody2D rigidBody2D)
+        {
+            if (instance._state != null)
+                instance._state.AttachedTo = transform;
         }
     }
 }

@@ -574,6 +574,27 @@ namespace UnityEngine
 
         public int particleCount => 0;
 
+        internal bool _emissionEnabled = true;
+
+        /// <summary>A view on the system's emission, as in Unity: setting it on a copy changes the system.</summary>
+        public EmissionModule emission => new EmissionModule(this);
+
+        public struct EmissionModule
+        {
+            private readonly ParticleSystem _system;
+
+            internal EmissionModule(ParticleSystem system)
+            {
+                _system = system;
+            }
+
+            public bool enabled
+            {
+                get => _system._emissionEnabled;
+                set => _system._emissionEnabled = value;
+            }
+        }
+
         public void Play() => Play(true);
 
         public void Play(bool withChildren) => isPlaying = true;

@@ -1,0 +1,6 @@
+public enum CollectableType
+{
+    Gold,
+    PowerUp,
+    BuddyCapsule
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Something that picks up collectables.
+/// </summary>
+public interface ICollector
+{
+}
