@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -35,34 +34,9 @@ public abstract class Host : IDisposable
         }
     }
 
-    /// <summary>Sets a field (private ones too, inherited ones too) as Unity's loader would.</summary>
-    public static T Set<T>(T target, string field, object value)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return target;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
+    public static T Set<T>(T target, string field, object value) => Loader.Set(target, field, value);
 
-    /// <summary>Reads a field (private ones too).</summary>
-    public static object Get(object target, string field)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-                return f.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
+    public static object Get(object target, string field) => Loader.Get(target, field);
 
-    /// <summary>A new object with one component.</summary>
-    public static T Make<T>(string name = null) where T : Component
-        => new GameObject(name ?? typeof(T).Name).AddComponent<T>();
+    public static T Make<T>(string name = null) where T : Component => Loader.Make<T>(name);
 }

@@ -14,10 +14,10 @@ public class BossSummonTanoukenAction : BossBaseSummonAction
   protected override IEnumerator ExecuteAction(BossEnemy boss) {
     boss.GetComponent<BossTanoukenController>().StoreDefinition(_tanoukenDefinitions);
 
-    // If the state cannot be registered, the action ends without calling FinishAction and never
-    // completes.
+    // If the state cannot be registered, the action ends at once so the routine goes on.
     if (!boss.AnimatorManager.RegisterOnFinishAnimation(_animation, FinishCallback)) {
       Debug.LogError("Don't can find boss Animation State " + _animation + " ! ScriptableObject: " + name);
+      FinishAction();
       yield break;
     }
     boss.AnimatorManager.Play(_animation);

@@ -241,9 +241,10 @@ public class BuddyOwner : MonoBehaviour, IBuddyOwner
         OnBuddyGet.Setup(_hero.Profile.CurrentBuddy);
         OnBuddyGet.Trigger();
 
-        _hero.Profile.CurrentBuddy.ForceReadyToAtk();
-
+        // Set up before the forced ready, so an auto-attack buddy hears it.
         SetupBuddy();
+
+        _hero.Profile.CurrentBuddy.ForceReadyToAtk();
         UpdateBuddySaveInfos(_hero.Profile.CurrentBuddy.Profile.Id);
     }
 
@@ -264,6 +265,7 @@ public class BuddyOwner : MonoBehaviour, IBuddyOwner
                         if (newBuddy == null) return;
 
                         _hero.Profile.CurrentBuddy = newBuddy;
+                        SetupBuddy();
 
                         OnBuddyUpgrade.Setup(_hero.Profile.CurrentBuddy);
                         OnBuddyUpgrade.Trigger();
@@ -292,27 +294,28 @@ public class BuddyOwner : MonoBehaviour, IBuddyOwner
 
     private void SetupBuddy()
     {
+        var current = _hero.Profile.CurrentBuddy;
         switch (_buddyAttackControlType)
         {
             case BuddyAttackControlType.AUTO_ATTACK:
 
-                // Every registration ends when CurrentBuddy becomes null, so listeners from a
-                // previous buddy stop on loss or death.
+                // Every registration ends once CurrentBuddy is no longer this buddy, so listeners
+                // from a previous buddy stop on loss, death, swap or upgrade.
                 _hero.Profile.CurrentBuddy.OnReadyForAttack.Register(delegate (IBuddy buddy) {TryUseBuddyAttack();},
-                    () => _hero.Profile.CurrentBuddy==null);
+                    () => _hero.Profile.CurrentBuddy != current);
 
                 break;
 
 
             case BuddyAttackControlType.CHARGE_RACKET:
 
-                _hero.ChargeBehaviour.OnChargeEnd.Register(TryUseChargeRacketBuddyAttack, () => _hero.Profile.CurrentBuddy == null );
+                _hero.ChargeBehaviour.OnChargeEnd.Register(TryUseChargeRacketBuddyAttack, () => _hero.Profile.CurrentBuddy != current );
 
                 break;
 
             case BuddyAttackControlType.RACKET:
 
-                _hero.Racket.OnRacket.Register(racket => TryUseBuddyAttack(), ()=>_hero.Profile.CurrentBuddy==null);
+                _hero.Racket.OnRacket.Register(racket => TryUseBuddyAttack(), () => _hero.Profile.CurrentBuddy != current);
 
                 break;
 
@@ -333,7 +336,7 @@ public class BuddyOwner : MonoBehaviour, IBuddyOwner
               OnBuddyReadyToAtk.Setup(buddy);
               OnBuddyReadyToAtk.Trigger();
             },
-            () => _hero.Profile.CurrentBuddy == null);
+            () => _hero.Profile.CurrentBuddy != current);
 
         _hero.Profile.CurrentBuddy.OnStartLogic.Register(
            delegate (IBuddy buddy)
@@ -341,7 +344,7 @@ public class BuddyOwner : MonoBehaviour, IBuddyOwner
                OnBuddyStartLogic.Setup(buddy);
                OnBuddyStartLogic.Trigger();
            },
-           () => _hero.Profile.CurrentBuddy == null);
+           () => _hero.Profile.CurrentBuddy != current);
     }
 
     public void ProtectTakePush(IBuddy buddy)

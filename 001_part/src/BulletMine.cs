@@ -66,6 +66,8 @@ public class BulletMine : BulletBasic
     public override void AimShot(Vector2 targetPosition, float speed = float.MinValue)
     {
         base.AimShot(targetPosition, speed);
+        // The speed may brake below the minimum shot speed, down to a stop.
+        _speed = new LimitedFloat(0f, _speed.Max, _speed.Value);
         Vector3 target2d = targetPosition.ToVector3(transform.position.z);
 
         // A fraction of the aim distance; 1 stops at the target, 0.5 halfway.

@@ -86,8 +86,8 @@ public abstract class BulletPatternBase : MonoBehaviour, IBulletPattern
         
         if (BulletManager.TryGetCanSpawnBulletRS(out var canSpawnBulletsRS))
         {
-            // When spawning is turned off, every running coroutine here stops, and _onEnd is not
-            // triggered.
+            // When spawning is turned off, every running coroutine here stops and the pattern
+            // ends, so its spawner can shoot again once spawning is back on.
             _disposable.Add(
                 canSpawnBulletsRS
                     .Subscribe(
@@ -96,6 +96,7 @@ public abstract class BulletPatternBase : MonoBehaviour, IBulletPattern
                             if (!canSpawn)
                             {
                                 StopAllCoroutines();
+                                _onEnd.Trigger(this);
                             }
                         }
                     )

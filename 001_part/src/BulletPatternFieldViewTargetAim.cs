@@ -32,8 +32,6 @@ public class BulletPatternFieldViewTargetAim : BulletPatternHeroAim
     /// </summary>
     protected override bool ShotLogicRoutine(IBullet bullet, BulletConfig config)
     {
-        GetTarget();
-        
         // Every branch below overwrites this value before it is used.
         Vector3 telegraphPosition = Vector3.negativeInfinity;
         

@@ -81,6 +81,9 @@ public class CompositeSpawnSource : SpawnSource
         // ScriptableObject and cannot run coroutines itself.
         var coroutineHolder = new GameObject().AddComponent<CoroutineHolder>();
         coroutineHolder.UpdateTarget(worldObject);
+        // The holder goes with the head, so no holder is left behind by each spawn.
+        worldObject.OnDestroy.Register(o => coroutineHolder.Destroy(), () => coroutineHolder == null);
+        worldObject.OnForceDestroy.Register(o => coroutineHolder.Destroy(), () => coroutineHolder == null);
         foreach (var spawnObjectInfo in otherSpawnList)
         {
             coroutineHolder.StartCoroutine(

@@ -69,6 +69,13 @@ public class ControlScreenManager : MonoBehaviour
 	private void Awake()
 	{
 		_buttons = GetComponentsInChildren<SelectControlButton>(true).ToList();
+		foreach (SelectControlButton item in _buttons)
+		{
+			item.Button.onClick.AddListener(delegate
+			{
+				OnInputFieldClicked(item);
+			});
+		}
 	}
 
 	private void OnEnable()
@@ -98,13 +105,6 @@ public class ControlScreenManager : MonoBehaviour
 
 	private void SetupUiEvents()
 	{
-		foreach (SelectControlButton item in _buttons)
-		{
-			item.Button.onClick.AddListener(delegate
-			{
-				OnInputFieldClicked(item);
-			});
-		}
 		// Seed the toggle from the stored setting before subscribing, so the first value matches
 		// and WhenCurrentSelectedShakeValueChange returns without a test shake.
 		CurrentShakeEnable.SetValue(controlShakeConfiguration.GetOnIndex(_selectedPlayerIndex));
@@ -491,8 +491,8 @@ public class ControlScreenManager : MonoBehaviour
 	public void NextPlayer()
 	{
 		int num = _selectedPlayer + 1;
-		// Clamps to the last player index instead of wrapping; with two players a press from 1
-		// stays on 1.
+		// Clamps to the last player instead of wrapping: allPlayerCount also counts the system
+		// player, so with two players a press from 2 stays on 2.
 		num = ((num == ReInput.players.allPlayerCount) ? (ReInput.players.allPlayerCount - 1) : num);
 		SetSelectedPlayer(num);
 	}

@@ -32,9 +32,14 @@ public class CurrentLevelMissions : CustomScriptableObject
         if (storySave != null)
         {
             _allMissionsFromLevel = missions.ToArray();
-            // A level that has been played before exposes all its missions. A new level exposes
-            // only the first one, and an empty missions array throws here.
-            if (storySave.SavedLevels.Exists(x => x.LevelUID.Equals(levelUID)))
+            // Arcade runs no missions, though MissionManager.Start sets them up there too. A level
+            // that has been played before exposes all its missions. A new level exposes only the
+            // first one, and an empty missions array throws here.
+            if (storySave.ArcadeModeInfo.SessionInfo.InArcadeMode)
+            {
+                _currentMissions = new MissionDefinition[0];
+            }
+            else if (storySave.SavedLevels.Exists(x => x.LevelUID.Equals(levelUID)))
             {
                 _currentMissions = missions.ToArray();
             }

@@ -32,6 +32,10 @@ public class CustomTouch : MonoBehaviour {
         });
     }
 
+    private void Update() {
+        UpdateInput();
+    }
+
     public void UpdateInput() {
         if (_hero == null) {
             return;

@@ -1,8 +1,9 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Trigger done by hand: every physics step the subclass's overlap query fills _results, and
-/// OnTrigger is raised once for each collider found, for as long as it stays inside.
+/// OnTrigger is raised once for each collider that entered since the last step.
 /// </summary>
 public abstract class CustomTrigger : MonoBehaviour
 {
@@ -10,6 +11,7 @@ public abstract class CustomTrigger : MonoBehaviour
     [SerializeField] protected int _maxResults = 10;
 
     protected Collider2D[] _results;
+    private HashSet<Collider2D> _inside = new HashSet<Collider2D>();
 
     /// <summary>
     /// Created here rather than in Awake, so subclasses can register before base.Awake.
@@ -24,11 +26,27 @@ public abstract class CustomTrigger : MonoBehaviour
     protected virtual void FixedUpdate()
     {
         int count = OverlapArea();
+        var inside = new HashSet<Collider2D>();
         for (int i = 0; i < count; i++)
         {
-            OnTrigger.Setup(_results[i]);
+            inside.Add(_results[i]);
+        }
+
+        // A collider still inside was reported when it entered; repeating it every step would,
+        // for instance, restart a push on every step and hold the pushed body in place.
+        foreach (var other in inside)
+        {
+            if (_inside.Contains(other)) continue;
+            OnTrigger.Setup(other);
             OnTrigger.Trigger();
         }
+
+        _inside = inside;
+    }
+
+    protected virtual void OnDisable()
+    {
+        _inside.Clear();
     }
 
     /// <summary>

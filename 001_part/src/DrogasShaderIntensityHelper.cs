@@ -12,11 +12,13 @@ public class DrogasShaderIntensityHelper : MonoBehaviour
     private ShaderEvent _shaderEvent;
 
     /// <summary>
-    /// Resets to zero and stops both routines, so a fade-out cannot override the fade-in.
+    /// Puts the shader on the stack once, resets to zero and stops both routines, so a fade-out
+    /// cannot override the fade-in.
     /// </summary>
     public void StartDrogasShader()
     {
         _shaderEvent.RemoveShader();
+        _shaderEvent.AddShader();
         UpdateShaderEventValues(0f);
         StopCoroutine(nameof(FinishDrogasShaderRoutine));
         StopCoroutine(nameof(StartDrogasShaderRoutine));

@@ -115,10 +115,15 @@ public class EnemyShotSpawner : MonoBehaviour, IBulletSpawner
 
     protected virtual void OnPatternEnd(IBulletPattern pattern)
     {
+        // Only patterns started in this run count; stopping one that never started ends nothing.
+        if (!_tempPatterns.Contains(pattern))
+        {
+            return;
+        }
+
         _currentPatternEnded++;
 
-        // Counts ended patterns against those started in this run; when the run started none, the
-        // counter never resets this way.
+        // Counts ended patterns against those started in this run.
         if (_currentPatternEnded >= _tempPatterns.Count)
         {
             _tempPatterns.Clear();

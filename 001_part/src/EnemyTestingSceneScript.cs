@@ -299,7 +299,8 @@ public class EnemyTestingSceneScript : MonoBehaviour {
         
         _currentLevel = Instantiate(_environment);
         _currentLevel.Setup(_levels[_levelsDropdown.value - 1]);
-        // The level starts one second after Setup.
+        _currentLevel.Build();
+        // The level starts one second after it is built.
         Invoke("StartSelectedLevel", 1f);
     }
 

@@ -21,14 +21,13 @@ public class EnemyWalkerGeneric : EnemyBase
     private System.Action _removeFunc;
 
     /// <summary>
-    /// Looks up the body and hooks damage so the speed is re-picked from _speeds on every hit; the
-    /// starting speed is kept so CleanUp can restore it.
+    /// Looks up the body; the base hooks damage to OnDamageTaken, so the speed is re-picked from
+    /// _speeds on every hit. The starting speed is kept so CleanUp can restore it.
     /// </summary>
     protected override void Awake()
     {
         base.Awake();
         _body = GetComponent<Rigidbody2D>();
-        _damageableBehaviour.OnDamageTaken.Register(OnDamageTaken);
         _initialFallSpeed = _currentSpeed;
     }
 

@@ -63,6 +63,10 @@ public class FocusObjectGameEvent : BossAction
 
     protected override bool SkipAction(BossEnemy boss)
     {
+        // A focus cut short must not leave time stopped and the camera zoomed in.
+        if (IsStarted)
+            ResetPosition();
+        FinishAction();
         return true;
     }
 }

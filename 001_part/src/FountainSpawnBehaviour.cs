@@ -6,6 +6,8 @@ public class FountainSpawnBehaviour : MonoBehaviour {
     public float angleVariation = 45;
     public float launchForce;
     public float gravityPull;
+    // Kept here, as the motor clears the body's velocity every frame.
+    private Vector2 _velocity;
 
     void Start() {
         if (!_motor) {
@@ -13,12 +15,13 @@ public class FountainSpawnBehaviour : MonoBehaviour {
         }
         // The horizontal part is the cosine of a random angle times Rad2Deg; vertical launch is
         // always launchForce.
-        _motor?.SetVelocity(new Vector2(Mathf.Cos(Random.Range(-angleVariation, angleVariation) * Mathf.Rad2Deg),1) * launchForce);
+        _velocity = new Vector2(Mathf.Cos(Random.Range(-angleVariation, angleVariation) * Mathf.Rad2Deg),1) * launchForce;
+        _motor?.SetVelocity(_velocity);
     }
 
     void Update() {
-        Vector2 velocity = _motor.GetRealVelocity();
         // Gravity is applied by hand each frame by lowering the y velocity.
-        _motor?.SetVelocity(velocity.WithY(velocity.y - (gravityPull * Time.deltaTime)));
+        _velocity = _velocity.WithY(_velocity.y - (gravityPull * Time.deltaTime));
+        _motor?.SetVelocity(_velocity);
     }
 }

@@ -81,8 +81,8 @@ public class GameData
 
     public void ForceInitializeCurrentSelected()
     {
-        // Selects the first save, or none when Saves is empty.
-        _currentSelectedSave = Saves.FirstOrDefault();
+        // Selects the first save, or none when Saves is empty, applying its character and conditions.
+        SetCurrentSave(Saves.FirstOrDefault());
     }
     
     public void TryFixSaves(string lastLevelUID)

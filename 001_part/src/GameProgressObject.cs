@@ -34,7 +34,7 @@ public class GameProgressObject
         if (_isFirstTime)
         {
             OnStart.Trigger();
-            _isFirstTime = true;
+            _isFirstTime = false;
         }
 
         // Events fire in list order, not sorted by time.

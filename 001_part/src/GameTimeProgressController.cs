@@ -68,6 +68,7 @@ public class GameTimeProgressController : MonoBehaviour
     {
         _currentTime = 0f;
         _timeSinceStartExecution = 0f;
+        _nextOrderedEventIndex = 0;
         _executingEvents.Clear();
 
         // Every execution is reset so a restart fires all internal events again.

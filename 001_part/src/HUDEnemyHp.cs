@@ -13,12 +13,15 @@ public class HUDEnemyHp : MonoBehaviour
 	[SerializeField] private float _changeHpSpeed = 3f;
 	public VoidGameEvent OnStartShowHpBar;
 
+	private EnemyBase _enemy;
+
 	public void SetupAndShow(EnemyBase enemyBase)
 	{
-		// Listeners are added on every call and none are removed here.
-		enemyBase.GetDamageableBehaviour().OnHpChange.Register(OnLifeChange);
+		// The listeners lapse once another enemy is shown, so only the last one drives the bar.
+		_enemy = enemyBase;
+		enemyBase.GetDamageableBehaviour().OnHpChange.Register(OnLifeChange, () => _enemy != enemyBase);
 		
-		enemyBase.GetDamageableBehaviour().OnDie.Register((info) => OnEnemyKilled());
+		enemyBase.GetDamageableBehaviour().OnDie.Register((info) => OnEnemyKilled(), () => _enemy != enemyBase);
 
 		_lifeSlider.minValue = _lifeSlider.value = 0f;
 		// The bar scales to max hp and starts at zero, then fills to the current hp.

@@ -27,12 +27,13 @@ public class HUDHpFollowBehaviour : MonoBehaviour
 	/// <summary>
 	/// Must be called before the first LateUpdate; the component references are taken here.
 	/// </summary>
-	public void Setup(Transform objTransform, int objMaxLifes)
+	public void Setup(Transform objTransform, int objLifes, int objMaxLifes)
 	{
 		_canvasGroup = GetComponent<CanvasGroup>();
 		_rectTransform = GetComponent<RectTransform>();
 		_objTransform = objTransform;	
 		_hpSlider.maxValue = objMaxLifes;
+		_hpSlider.value = objLifes;
 	}
 
 	private void LateUpdate()
@@ -68,9 +69,7 @@ public class HUDHpFollowBehaviour : MonoBehaviour
 		{
 			FollowObj();
 			
-			// Adds fixedDeltaTime each frame rather than deltaTime, so the show time depends on
-			// the frame rate.
-			_timeShowing += Time.fixedDeltaTime;
+			_timeShowing += Time.deltaTime;
 
 			if (_timeShowing >= _showTime)
 			{

@@ -67,6 +67,7 @@ public class HUDPlayer : MonoBehaviour
     public void OnAddPlayerInGame(HeroController hero)
     {
         ConfigurePlayerHpHup(hero);
+        ConfigurePlayerItemHud(hero);
     }
 
     private void ConfigurePlayerHpHup(HeroController hero)
@@ -75,7 +76,7 @@ public class HUDPlayer : MonoBehaviour
         GameObject _healthPrefab = hero.Hero.Equals(PlayerManager.Hero.RacketBoy) ? _racketBoyHealthPrefab : _racketGirlHealthPrefab;
 
         HUDHpFollowBehaviour heroHp = Instantiate(_healthPrefab, transform).GetComponent<HUDHpFollowBehaviour>();
-        heroHp.Setup(hero.Visual.transform, hero.GetDamageableBehaviour().Hp);
+        heroHp.Setup(hero.Visual.transform, hero.GetDamageableBehaviour().Hp, hero.GetDamageableBehaviour().MaxHp);
         // This registration has no stop condition, so it stays attached for the hero's lifetime.
         hero.GetDamageableBehaviour().OnHpChange.Register(value => 
         {

@@ -454,7 +454,9 @@ public class HeroController : CharacterBehaviour
         
         yield return new WaitForSecondsRealtime(pushInfo.DecelerationTime);
         
-        SetState(HeroState.Normal);
+        // A cinematic that started during the push keeps the hero until it releases it.
+        if (_state != HeroState.Cinematic)
+            SetState(HeroState.Normal);
         _onRecovery.Trigger();
     }
 

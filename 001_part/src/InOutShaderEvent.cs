@@ -80,7 +80,8 @@ public class InOutShaderEvent : ShaderEvent
 				RemoveInOutShader();
 			}
 
-			float evalutedValue = ProgressOut.Evaluate(_internalProgressOut);
+			// Once the fade out has ended, the authored values are put back for the next use.
+			float evalutedValue = _curvingOut ? ProgressOut.Evaluate(_internalProgressOut) : 1f;
 
 			foreach (KeyValuePair<string, float> parameterToCurve in _valuesToCurve)
 			{

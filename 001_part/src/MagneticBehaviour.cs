@@ -43,6 +43,8 @@ public class MagneticBehaviour : MonoBehaviour
 
                 var pos = r.gameObject.transform.position;
                 var dist = Vector2.Distance(pos, position);
+                // A pickup already on the centre has arrived; the step below would divide by 0.
+                if (dist <= 0f) continue;
                 // Moves the pickup a fraction of the way toward this object, scaled by force times
                 // the pickup's own magnet force over distance; with force 10, magnet force 0.33
                 // and distance 5 it covers 0.66 of the gap. The factor is unclamped, so once force

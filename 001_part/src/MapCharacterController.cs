@@ -157,9 +157,8 @@ public class MapCharacterController : MonoBehaviour
     {
         OnStartChangeCharacter.Trigger();
 
-        // The flag reads the value before the swap, so true moves the leader role to the rg
-        // character and false moves it to the rb character; the routine names and events say the
-        // opposite.
+        // The flag holds the new choice, so the caller flips it first: true moves the leader role
+        // to the rb character and false moves it to the rg character.
         if (_player1WithRb.Value)
         {
             yield return ChangePlayer1ToRB();

@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Sets the world map going from the current story save: opens the waypoints the save has
 /// unlocked, places the party on the last opened level, walks it between waypoints on player 1's
-/// directions and opens the popups and the buddy talk of the waypoint it stands on.
+/// directions, swaps the heroes, lets player 2 drop in and out, and opens the popups and the buddy
+/// talk of the waypoint it stands on.
 /// </summary>
 public class MapNavigationController : MonoBehaviour
 {
@@ -51,6 +52,7 @@ public class MapNavigationController : MonoBehaviour
         });
         _changeBuddyAction.AfterExecute.Register(info => PutBuddyOnPlayer(_changeBuddyAction.ToPlayer1()),
             () => this == null || !isActiveAndEnabled);
+        _characterController.OnFinishChangeCharacter.Register(() => _moving = false);
         _bigLevelPopup.UIGroup.OnFinishClose.Register(group => _openGroup = null);
         _buddyTalkController.UIGroup.OnFinishClose.Register(group =>
         {
@@ -184,6 +186,18 @@ public class MapNavigationController : MonoBehaviour
         {
             Interact();
         }
+        else if (input.GetButtonDown("MenuChangeCharacter"))
+        {
+            ChangeCharacter();
+        }
+        else if (GameInput.Instance.InputP2.GetButtonDown("Join"))
+        {
+            _currentSave.HaveTwoPlayer |= _characterController.ProcessPlayer2DropIn();
+        }
+        else if (GameInput.Instance.InputP2.GetButtonDown("MenuCancel"))
+        {
+            _currentSave.HaveTwoPlayer &= !_characterController.ProcessPlayer2DropOut();
+        }
         else if (input.GetNegativeButtonDown("MoveHorizontal"))
         {
             Move(_currentWayPoint.Left, _characterController.MovePlayerToLeft);
@@ -224,7 +238,7 @@ public class MapNavigationController : MonoBehaviour
         switch (_currentWayPoint)
         {
             case LevelMapWayPoint levelWayPoint when levelWayPoint.LevelBlockedPopupInstance != null:
-                levelWayPoint.LevelBlockedPopupInstance.InteractWithBlockedLevel();
+                TryUnlockLevel(levelWayPoint);
                 break;
             case LevelMapWayPoint levelWayPoint:
                 levelWayPoint.CreateBigLevelPopUp(_bigLevelPopup);
@@ -246,6 +260,37 @@ public class MapNavigationController : MonoBehaviour
                 _buddyTalkController.StartTalkLogic();
                 break;
         }
+    }
+
+    /// <summary>
+    /// Player 1 takes the other hero. The save and the flag change first, because the swap reads
+    /// the flag as the new choice; input waits until the swap ends.
+    /// </summary>
+    private void ChangeCharacter()
+    {
+        bool toRb = !_save.Player1WithRb.Value;
+        _currentSave.Player1Infos.CurrentCharacter = toRb ? 0 : 1;
+        _currentSave.Player2Infos.CurrentCharacter = toRb ? 1 : 0;
+        _save.Player1WithRb.SetValue(toRb);
+        _moving = true;
+        _characterController.ChangeCharacter();
+    }
+
+    /// <summary>
+    /// A blocked level opens once the player holds the orbs it asks for: when the unlock animation
+    /// ends the waypoint drops its popups, so the next confirm opens the big popup.
+    /// </summary>
+    private void TryUnlockLevel(LevelMapWayPoint wayPoint)
+    {
+        BlockedLevelPopup popup = wayPoint.LevelBlockedPopupInstance;
+        popup.InteractWithBlockedLevel();
+        if (!popup.CanBeUnlocked())
+        {
+            return;
+        }
+
+        popup.OnFinishUnlockLevelAnimation.Register(wayPoint.ResetPopups);
+        popup.UnlockLevel();
     }
 
     private void StartSelectedLevel()

@@ -78,13 +78,12 @@ public class MapPathWalker : MonoBehaviour
             float lerpTime = 0;
             Vector3 startPoint = transform.position;
             // With a duration of zero or less the loop never runs, so the marker does not snap to
-            // the point. When the loop does end, the last lerp used a factor below 1, so the
-            // marker stops just short of the point.
+            // the point. Clamping to the duration makes the last step land exactly on the point.
             while (lerpTime < _customMoveLerpDuration)
             {
+                lerpTime = Mathf.Min(lerpTime + Time.fixedDeltaTime, _customMoveLerpDuration);
                 transform.position = Vector3.Lerp(startPoint, customPoint.Value, lerpTime / _customMoveLerpDuration);
                 yield return new WaitForFixedUpdate();
-                lerpTime += Time.fixedDeltaTime;
             }
         }
     }

@@ -63,6 +63,8 @@ public class MultiplayerHeroTarget : GameTarget
             return DefaultTarget;
         }
 
+        // Releases since the last aim are counted in before the pick.
+        _targets.Sort((pair1, pair2) => pair2.Value.CompareTo(pair1.Value));
         var highPriorityTargetingInfo = _targets.First();
 
         // Counts this aimer on the chosen target so the next aimer leans toward another one.
@@ -88,6 +90,7 @@ public class MultiplayerHeroTarget : GameTarget
 
         // Takes the least-aimed target that is also in the caller's list; list order is not used
         // for ranking.
+        _targets.Sort((pair1, pair2) => pair2.Value.CompareTo(pair1.Value));
         var highPriorityTargetingInfo = _targets.FirstOrDefault(x => targetsList.Contains(x.Key));
 
         // A default pair means no registered target was in the list.

@@ -142,8 +142,8 @@ public class NumericSpringTransformScaleEffect : GameObjectEffect
 
     protected override void ForceStopEffectRoutine(GameObjectEffectInfo gameObjectEffectInfo)
     {
-        // Stops the routine on the target, while ExecuteEffect started it on the holder.
-        gameObjectEffectInfo.targetObject.StopCoroutine(gameObjectEffectInfo.ExecuteEffectRoutine);
+        // ExecuteEffect started the routine on the holder, so it is stopped there.
+        gameObjectEffectInfo.CoroutineHolder.StopCoroutine(gameObjectEffectInfo.ExecuteEffectRoutine);
         ResetToOriginalScale(gameObjectEffectInfo);
         gameObjectEffectInfo.OnFinishEffectRoutine.Invoke(gameObjectEffectInfo);
 

@@ -56,8 +56,8 @@ public class PlayerManager : MonoBehaviour
 
     private void Start()
     {
-        // The story save may be absent; ProcessDropInPlayer checks for null, but PlayerCanDropIn
-        // reads it every frame.
+        // The story save may be absent: without one there is no arcade run and the join is not
+        // saved.
         _disposable.Add(_save.Subscribe(data =>
         {
             data.TryGetCurrentStorySave(out _currentSave);
@@ -159,7 +159,7 @@ public class PlayerManager : MonoBehaviour
     private bool PlayerCanDropIn()
     {
         //if single player or everyone is in game, we dont check
-        bool canDropIn = !_currentSave.ArcadeModeInfo.SessionInfo.InArcadeMode && _maxPlayers > 1 && _heroes.Count > 0 && _heroes.Count < _maxPlayers;
+        bool canDropIn = _currentSave?.ArcadeModeInfo.SessionInfo.InArcadeMode != true && _maxPlayers > 1 && _heroes.Count > 0 && _heroes.Count < _maxPlayers;
         if(canDropIn != CanDropIn.Value) CanDropIn.SetValue(canDropIn);
         return CanDropIn.Value;
     }

@@ -12,6 +12,11 @@ public class PlayerPrefsSaveController : MonoBehaviour
     [SerializeField]
     private List<SaveFieldConfig> _fieldConfigs;
 
+    private void Start()
+    {
+        LoadSavedConfigs();
+    }
+
     private void LoadSavedConfigs()
     {
         for (int i = 0; i < _fieldConfigs.Count; i++)

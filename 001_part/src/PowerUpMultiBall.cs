@@ -6,20 +6,13 @@ public class PowerUpMultiBall : PowerUp
 {
     public override void DoEffect()
     {
-        // Finishes on the next fixed update; the override below skips destruction so the coroutine
-        // can run.
+        // Finishes on the next fixed update; the coroutine makes the balls before its first yield.
         _duration = 0;
         StartCoroutine(nameof(CreateBalls));
     }
 
     public override void RemoveEffect()
     {
-    }
-
-    protected override void FinishPowerUp()
-    {
-        // Does not trigger the finished event or destroy the object; CreateBalls destroys it.
-        _isActive = false;
     }
 
     public override void ReplaceSettingWith(PowerUp powerup)
@@ -48,7 +41,7 @@ public class PowerUpMultiBall : PowerUp
             newBall.DestroyOnDamage = false;
             
             //Does a simple strategy for the new balls to go in opposite directions
-            newBall.Shot(new Vector2(Mathf.Abs(speed.x), speed.x), float.MinValue);
+            newBall.Shot(new Vector2(Mathf.Abs(speed.x), speed.y), float.MinValue);
         }          
         // Waits a frame before destroying the power-up.
         yield return null;

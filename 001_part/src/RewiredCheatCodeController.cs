@@ -135,7 +135,8 @@ public class RewiredCheatCodeController : MonoBehaviour
                 return;
             }
 
-            if (_playerInput.GetAnyButtonDown())
+            // Negative presses count too, so a step down or left can be part of a sequence.
+            if (_playerInput.GetAnyButtonDown() || _playerInput.GetAnyNegativeButtonDown())
             {
                 foreach (var cheatDefinition in _cheatsDefinitions)
                 {

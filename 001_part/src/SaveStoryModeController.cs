@@ -420,11 +420,16 @@ public class SaveStoryModeController : MonoBehaviour
 
     /// <summary>
     /// The first confirm arms a slot and a second confirm on the same slot fires its action;
-    /// confirming another slot re-arms on that one.
+    /// confirming another slot unselects the armed one and arms that one.
     /// </summary>
     public void OnSelectSlot(SaveSlotObject obj)
     {
         if (_isLoadingSave) return;
+
+        if (_lastSelection != null && _lastSelection != obj)
+        {
+            _lastSelection.UnSelectEvent.Trigger();
+        }
 
         if (_lastSelection == obj)
         {
@@ -435,11 +440,6 @@ public class SaveStoryModeController : MonoBehaviour
         {
             obj.FirstSelectionEvent.Trigger();
             _lastSelection = obj;
-        }
-
-        if (_lastSelection != null && _lastSelection != obj)
-        {
-            _lastSelection.UnSelectEvent.Trigger();
         }
     }
 

@@ -12,6 +12,7 @@ public class SharedDamageableBehaviour : DamageableBehaviour
 {
     [SerializeField] private List<SharedDamageableConfig> _damageableBehavioursConfig;
     [SerializeField] private bool _acceptDamageInHimself = true;
+    private bool _cascading;
 		
     protected override void Awake()
     {
@@ -42,11 +43,14 @@ public class SharedDamageableBehaviour : DamageableBehaviour
             // part.
             damageableToConfig.OnTryDamageTaken.Register(damageInfo =>
             {
+                // An event this parent forwarded down is not sent back up, which would loop.
+                if (_cascading) return;
                 OnTryDamageTaken.Setup(damageInfo);
                 OnTryDamageTaken.Trigger();
             });
             damageableToConfig.OnDamageTaken.Register(damageInfo =>
             {
+                if (_cascading) return;
                 OnDamageTaken.Setup(damageInfo);
                 OnDamageTaken.Trigger();
             });
@@ -81,8 +85,10 @@ public class SharedDamageableBehaviour : DamageableBehaviour
     private void ProcessCascateEvent(DamageInfo damageInfo,DamageableBehaviour damageableToConfig, ref DamageInfoGameEvent damageEvent)
     {
         if (damageInfo.Damaged.gameObject.Equals(damageableToConfig.gameObject)) return;
+        _cascading = true;
         damageEvent.Setup(damageInfo);
         damageEvent.Trigger();
+        _cascading = false;
     }
 
     private bool CheckRegisterEventIsInvalid(DamageableBehaviour damageableBehaviour)

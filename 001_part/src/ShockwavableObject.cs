@@ -11,8 +11,6 @@ public class ShockwavableObject : MonoBehaviour
 	[InspectorButton]
 	public void Trigger()
 	{
-		SetPosition();
-
 		if (FollowObject)
 		{
 			// Each Trigger call with following on registers the handler again, and nothing here
@@ -21,6 +19,8 @@ public class ShockwavableObject : MonoBehaviour
 		}
 
 		Shockwave.AddShader();
+		// After AddShader, whose static parameters put the centre back in the middle of the screen.
+		SetPosition();
 	}
 
 	private void UpdateShockwaveCenter()

@@ -151,14 +151,16 @@ public class TennistarController : MonoBehaviour
             _tennistarScoreTextMesh.text = _tennistarScore.ToString();
         }
 
+        // The point animation shows who scored. Counting up, a score grows on its own side's point;
+        // counting down, it shrinks on the other side's point.
         OnTennistarScoreChange.Register(() =>
         {
-            _tennistarScreenPointsAnimator._TriggerAnimatorParam("HeroesPoint");
+            _tennistarScreenPointsAnimator._TriggerAnimatorParam(_scoreCrescentCount ? "TennistarPoint" : "HeroesPoint");
         });
 
         OnPlayerScoreChange.Register(() =>
         {
-            _tennistarScreenPointsAnimator._TriggerAnimatorParam("TennistarPoint");
+            _tennistarScreenPointsAnimator._TriggerAnimatorParam(_scoreCrescentCount ? "HeroesPoint" : "TennistarPoint");
         });
 
         UpdateTennistarScreenPointsParameters();

@@ -34,6 +34,7 @@ public class TouchMoveOnRange : MonoBehaviour {
     private void Start() {
         _rangeMax = _startPos + _range;
         _rangeMin = _startPos - _range;
+        maxDistance = _range.magnitude;
     }
 
     public void Configure() {
@@ -51,9 +52,8 @@ public class TouchMoveOnRange : MonoBehaviour {
         var halfSize = GetComponent<RectTransform>().rect.height / 2;
 		Vector3 pos = Camera.main.ScreenToWorldPoint(pointerEventData.position);
         pos.z = 0;
-        // maxDistance is never set here, so it stays 0 and this clamps the point to the origin
-        // unless it is set somewhere else.
-        pos = Vector3.ClampMagnitude(pos, maxDistance);
+        // The finger counts at most the range's length away from the start point.
+        pos = (Vector3)_startPos + Vector3.ClampMagnitude(pos - (Vector3)_startPos, maxDistance);
         //busca distancia do ponto clicado pra plane da parede do range
         (float right, float left, float top, float bottom) distances = DistancesFromXBoundry(pos);
         Vector2 finalPos = _startPos;

@@ -73,17 +73,10 @@ public class UIGroup : MonoBehaviour
 
     private void Start()
     {
-        // This clears the internal-group list, so groups added before Start are dropped.
-        Initialize();
         if (_showOnStart)
         {
             Show();
         }
-    }
-
-    private void Initialize()
-    {
-        _internalGroups.Clear();
     }
 
     [InspectorButton]

@@ -63,9 +63,9 @@ public class UIGroupTweenPositionAnimationScript : UIGroupAnimationScript
         float lerpTime = 0;
         float startXPosition = -uiGroup.RectTransform.rect.width;
 
-        // Time advances by fixedDeltaTime once per physics step. The last step sets a value just
-        // below the target, because the loop exits when lerpTime reaches the duration.
-        while (lerpTime < _duration)
+        // Time advances by fixedDeltaTime once per physics step. The loop runs one step past the
+        // duration, where Lerp clamps, so the last step lands on the target.
+        while (lerpTime < _duration + Time.fixedDeltaTime)
         {
             uiGroup.RectTransform.anchoredPosition =
                 uiGroup.RectTransform.anchoredPosition.WithX(Mathf.Lerp(startXPosition, 0, lerpTime / _duration));
@@ -81,7 +81,7 @@ public class UIGroupTweenPositionAnimationScript : UIGroupAnimationScript
         float lerpTime = 0;
         float startXPosition = uiGroup.RectTransform.rect.width;
 
-        while (lerpTime < _duration)
+        while (lerpTime < _duration + Time.fixedDeltaTime)
         {
             uiGroup.RectTransform.anchoredPosition =
                 uiGroup.RectTransform.anchoredPosition.WithX(Mathf.Lerp(startXPosition, 0, lerpTime / _duration));
@@ -98,7 +98,7 @@ public class UIGroupTweenPositionAnimationScript : UIGroupAnimationScript
         float lerpTime = 0;
         float startYPosition = uiGroup.RectTransform.rect.height;
 
-        while (lerpTime < _duration)
+        while (lerpTime < _duration + Time.fixedDeltaTime)
         {
             uiGroup.RectTransform.anchoredPosition =
                 uiGroup.RectTransform.anchoredPosition.WithY(Mathf.Lerp(startYPosition, 0, lerpTime / _duration));
@@ -112,7 +112,7 @@ public class UIGroupTweenPositionAnimationScript : UIGroupAnimationScript
         float lerpTime = 0;
         float startYPosition = -uiGroup.RectTransform.rect.height;
 
-        while (lerpTime < _duration)
+        while (lerpTime < _duration + Time.fixedDeltaTime)
         {
             uiGroup.RectTransform.anchoredPosition =
                 uiGroup.RectTransform.anchoredPosition.WithY(Mathf.Lerp(startYPosition, 0, lerpTime / _duration));
@@ -157,13 +157,13 @@ public class UIGroupTweenPositionAnimationScript : UIGroupAnimationScript
 
     /// <summary>
     /// Close tweens move from 0 toward plus or minus the size, and the target size is read again on
-    /// every step. The final step lands short of the full offset.
+    /// every step. The final step lands on the full offset.
     /// </summary>
     private IEnumerator CloseLeftToRightLogic(UIGroup uiGroup)
     {
         float lerpTime = 0;
 
-        while (lerpTime < _duration)
+        while (lerpTime < _duration + Time.fixedDeltaTime)
         {
             // LeftToRight close moves toward x = +width, so the panel exits to the right.
             uiGroup.RectTransform.anchoredPosition =
@@ -178,7 +178,7 @@ public class UIGroupTweenPositionAnimationScript : UIGroupAnimationScript
     {
         float lerpTime = 0;
 
-        while (lerpTime < _duration)
+        while (lerpTime < _duration + Time.fixedDeltaTime)
         {
             uiGroup.RectTransform.anchoredPosition =
                 uiGroup.RectTransform.anchoredPosition.WithX(Mathf.Lerp(0, -uiGroup.RectTransform.rect.width,
@@ -192,7 +192,7 @@ public class UIGroupTweenPositionAnimationScript : UIGroupAnimationScript
     {
         float lerpTime = 0;
 
-        while (lerpTime < _duration)
+        while (lerpTime < _duration + Time.fixedDeltaTime)
         {
             uiGroup.RectTransform.anchoredPosition =
                 uiGroup.RectTransform.anchoredPosition.WithY(Mathf.Lerp(0, -uiGroup.RectTransform.rect.height,
@@ -206,7 +206,7 @@ public class UIGroupTweenPositionAnimationScript : UIGroupAnimationScript
     {
         float lerpTime = 0;
 
-        while (lerpTime < _duration)
+        while (lerpTime < _duration + Time.fixedDeltaTime)
         {
             uiGroup.RectTransform.anchoredPosition =
                 uiGroup.RectTransform.anchoredPosition.WithY(Mathf.Lerp(0, uiGroup.RectTransform.rect.height,

@@ -34,6 +34,10 @@ public class UserInput : MonoBehaviour
         var player = Player;
         _skipInputController.CheckSkip(player);
 
+        // A cinematic drives the hero itself; the player only has the skip button.
+        if (_hero.State == HeroController.HeroState.Cinematic)
+            return;
+
         // Without input only the first frame stops the hero, so scripted moves are not undone.
         var direction = new Vector2(player.GetAxis("MoveHorizontal"), player.GetAxis("MoveVertical"));
         if (direction != Vector2.zero || _moving)

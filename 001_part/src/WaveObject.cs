@@ -65,11 +65,18 @@ public class WaveObject : MonoBehaviour, ICleanUp
         }
         _walker.OnMoveStart.Register(OnStartPath);
         _walker.OnMoveFinish.Register(OnFinishPath);
+        _obj.OnDestroy.Register((obj) =>
+        {
+            OnFinishMove.Trigger();
+        });
+        _obj.OnForceDestroy.Register((obj) =>
+        {
+            OnFinishMove.Trigger();
+        });
     }
 
     /// <summary>
-    /// Must run before StartWaveLogic, which reads _config without a null check. Each call
-    /// registers another pair of destroy handlers.
+    /// Must run before StartWaveLogic, which reads _config without a null check.
     /// </summary>
     public void Setup(WaveObjectSetup config)
     {
@@ -79,14 +86,6 @@ public class WaveObject : MonoBehaviour, ICleanUp
         {
             AddObjectAsEventListener();
         }
-        _obj.OnDestroy.Register((obj) =>
-        {
-            OnFinishMove.Trigger();
-        });
-        _obj.OnForceDestroy.Register((obj) =>
-        {
-            OnFinishMove.Trigger();
-        });
     }
 
     /// <summary>
@@ -283,13 +282,17 @@ public class WaveObject : MonoBehaviour, ICleanUp
         MoveInPath(lastPath);
     }
 
+    /// <summary>
+    /// A destroyed object raises OnFinishMove through its OnForceDestroy, so it is raised once.
+    /// </summary>
     public void TriggerOnEndMove()
     {
-        OnFinishMove.Trigger();
         if (_forceDestroyOnStopWaveLogic && _obj != null)
         {
             _obj.ForceDestroy();
+            return;
         }
+        OnFinishMove.Trigger();
     }
 
     /// <summary>

@@ -84,20 +84,18 @@ public class WaveTester : MonoBehaviour
     {
         if (Group == null)
         {
-            if (Data.Any(x => x != null))
-            {
-                GenerateWaveQueueFromArray();
-                StartCoroutine(nameof(TryCreateWave));
-            }
-            else
+            if (!Data.Any(x => x != null))
             {
                 // With no data set, a single wave is built from the creator.
                 Data = new[] { _creator.CreateData() };
-                GenerateWaveQueueFromArray();
-                StartCoroutine(nameof(TryCreateWave));
             }
         }
-        // This runs in addition to any coroutine started above, so two may run at once.
+        else
+        {
+            // A group plays its waves in its list order.
+            Data = Group.Waves.Select(x => x.WaveData).ToArray();
+        }
+        GenerateWaveQueueFromArray();
         StartCoroutine(nameof(TryCreateWave));
     }
 

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The pools behind PoolManager: per UID, an inactive reference copy of the prefab and the
-/// objects put to sleep. A reused object is cleaned up from the reference before it wakes.
+/// objects put to sleep. A reused object is cleaned up from the reference before it wakes. An
+/// object without a UID is not pooled: it is copied as it is.
 /// </summary>
 public class PoolSource
 {
@@ -22,6 +23,8 @@ public class PoolSource
 
     public void GenerateReference(IPoolComponent poolComponent)
     {
+        if (string.IsNullOrEmpty(poolComponent.UID))
+            return;
         var reference = Object.Instantiate(poolComponent.gameObject, PoolManager.Root.transform);
         reference.name = poolComponent.gameObject.name;
         _pools[poolComponent.UID] = new Pool { Reference = reference };
@@ -29,6 +32,10 @@ public class PoolSource
 
     public GameObject GetOrCreate(IPoolComponent poolComponent, SpawnInfo info)
     {
+        var prefab = poolComponent.gameObject;
+        if (string.IsNullOrEmpty(poolComponent.UID))
+            return Object.Instantiate(prefab, info.GetPosition(prefab.transform.position), info.GetRotation(prefab.transform.rotation), info.GetRootTransform());
+
         var pool = _pools[poolComponent.UID];
         var reference = pool.Reference;
         GameObject obj = null;

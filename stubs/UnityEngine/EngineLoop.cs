@@ -48,7 +48,7 @@ namespace UnityEngine
                 .Where(a => !a.IsDynamic)
                 .SelectMany(a => SafeTypes(a))
                 .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                .Select(m => (m, attr: m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>()))
+                .Select(m => (m, attr: SafeAttribute(m)))
                 .Where(x => x.attr != null)
                 .ToList();
             foreach (var (m, attr) in methods.Where(x => x.attr.loadType != RuntimeInitializeLoadType.AfterSceneLoad))
@@ -57,6 +57,19 @@ namespace UnityEngine
                 SceneManager.LoadNow(firstScene, LoadSceneMode.Single);
             foreach (var (m, attr) in methods.Where(x => x.attr.loadType == RuntimeInitializeLoadType.AfterSceneLoad))
                 m.Invoke(null, null);
+        }
+
+        // Test hosts load assemblies whose attributes name types this runtime lacks; those methods are skipped.
+        private static RuntimeInitializeOnLoadMethodAttribute SafeAttribute(MethodInfo m)
+        {
+            try
+            {
+                return m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+            }
+            catch (TypeLoadException)
+            {
+                return null;
+            }
         }
 
         private static IEnumerable<Type> SafeTypes(Assembly a)

@@ -419,6 +419,12 @@ namespace UnityEngine
         [SerializeField] private bool m_FlipX;
         [SerializeField] private bool m_FlipY;
 
+        // Like Unity, a sprite renderer starts with the default sprite material.
+        public SpriteRenderer()
+        {
+            sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+        }
+
         public Sprite sprite
         {
             get => m_Sprite;
