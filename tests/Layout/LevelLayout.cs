@@ -29,14 +29,14 @@ public static class LevelLayout
     /// Lays out the game's levels and registers the "GameLevel" scene. The save is the game's (DataService.Save)
     /// when given; otherwise a minimum save with a story slot selected is made here.
     /// </summary>
-    public static Game Build(ReactiveSavedGame save = null)
+    public static Game Build(ReactiveSavedGame save = null, int hoverLoops = 1)
     {
         GameLayout.Layers();
         var game = new Game { Info = CurrentInfo(), CanDropIn = Asset<BoolReactiveScriptable>(), CanRevive = Asset<BoolReactiveScriptable>() };
         game.PlayerThatCanRevive = Asset<IntReactiveScriptable>();
         game.WaveSpawned = Asset<GlobalEvent>();
         game.WaveUnspawned = Asset<GlobalEvent>();
-        game.Wave = TwoShooters();
+        game.Wave = TwoShooters(hoverLoops);
         game.LevelData = Asset<GameLevelData>(("LevelBackground", Prefab(new GameObject("Background")).AddComponent<LevelBackground>()),
             ("Waves", Timeline(new WaveSpawnInfo { StartTime = 0.5f, BlockTime = true, WaveData = game.Wave, OnSpawnWave = game.WaveSpawned, OnUnSpawnWave = game.WaveUnspawned })));
         game.Level = LevelInfo("Set1", game.LevelData);
@@ -104,10 +104,10 @@ public static class LevelLayout
     };
 
     /// <summary>
-    /// Two shooters that fly in from the right to (3, 1.5) and (3, -1.5), hover there about 3 s, then fly off to the
-    /// right.
+    /// Two shooters that fly in from the right to (3, 1.5) and (3, -1.5), hover there about 3 s (half a second more
+    /// for each extra hover loop), then fly off to the right.
     /// </summary>
-    public static WaveData TwoShooters()
+    public static WaveData TwoShooters(int hoverLoops = 1)
     {
         var source = Asset<SingleSpawnSource>(("_prefab", ShooterEnemy()));
         WaveTile Tile(float y) => new WaveTile
@@ -115,7 +115,7 @@ public static class LevelLayout
             Source = source,
             TilePosition = new Vector3(3f, y, 0f),
             EntryPath = Walk(Path(Vector3.zero, new Vector3(-4f, 0f, 0f)), 4f),
-            MidPath = Walk(Path(Vector3.zero, new Vector3(0f, 0.25f, 0f), Vector3.zero), 1f, 2.5f),
+            MidPath = Walk(Path(Vector3.zero, new Vector3(0f, 0.25f, 0f), Vector3.zero), 1f, 2.5f, hoverLoops),
             EndPath = Walk(Path(Vector3.zero, new Vector3(8f, 0f, 0f)), 4f)
         };
         var wave = Asset<WaveData>(("Tiles", new[] { Tile(1.5f), Tile(-1.5f) }));
@@ -152,7 +152,10 @@ public static class LevelLayout
         return enemy;
     }
 
-    /// <summary>A ball that flies at 3 units/s, hurts a hero it touches and can be struck back.</summary>
+    /// <summary>
+    /// A ball that flies at 3 units/s, hurts a hero it touches and can be struck back; its collision damage to enemies
+    /// is off until the host's wiring turns it on when a hero strikes it.
+    /// </summary>
     public static GameObject Ball()
     {
         var ball = Prefab(new GameObject("Ball"));
@@ -163,6 +166,8 @@ public static class LevelLayout
         var bullet = Set(ball.AddComponent<BulletBall>(), "_speed", new LimitedFloat(3f, float.MaxValue, 3f));
         Set(bullet, "_poolUID", "Ball");
         Set(ball.AddComponent<DamageCircleTrigger>(), "_layer", (LayerMask)(1 << GameLayout.Hero));
+        var struck = Set(ball.AddComponent<DamageOnCollisionBehaviour>(), "_layerToDoDamage", (LayerMask)(1 << GameLayout.Enemy));
+        Set(Set(struck, "_damage", 1), "_attackType", AttackType.Player);
         return ball;
     }
 
