@@ -39,4 +39,6 @@ public abstract class Host : IDisposable
     public static object Get(object target, string field) => Loader.Get(target, field);
 
     public static T Make<T>(string name = null) where T : Component => Loader.Make<T>(name);
+
+    public static T Scene<T>(params (string field, object value)[] fields) where T : Component => Loader.Scene<T>(fields);
 }

@@ -10,17 +10,6 @@ public class ProgressTests : Host
 {
     private readonly List<string> _log = new List<string>();
 
-    /// <summary>A component whose serialized fields are set before its Awake and OnEnable, as a scene load does.</summary>
-    private static T Scene<T>(params (string field, object value)[] fields) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        var component = go.AddComponent<T>();
-        foreach (var (field, value) in fields)
-            Set(component, field, value);
-        go.SetActive(true);
-        return component;
-    }
 
     private VoidGameEvent Heard(string what)
     {

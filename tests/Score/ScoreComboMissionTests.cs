@@ -26,17 +26,6 @@ public class ScoreComboMissionTests : Host
         host.SetActive(true);
     }
 
-    /// <summary>A component whose serialized fields are set before its Awake, as a scene load does.</summary>
-    private static T Scene<T>(params (string field, object value)[] fields) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        var component = go.AddComponent<T>();
-        foreach (var (field, value) in fields)
-            Set(component, field, value);
-        go.SetActive(true);
-        return component;
-    }
 
     private static ComboMultiplier Tier(int multiplier) => Asset<ComboMultiplier>(
         ("Multiplier", multiplier), ("PointsToUpgrade", 10), ("MultiplierAmountSprite", new Sprite { name = "x" + multiplier }));
