@@ -6,8 +6,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The host's part for the tests: a fresh engine for each test, saved files in a temp folder, and the
-/// field setter that stands in for Unity's loader filling [SerializeField] fields.
+/// The host's part for the tests: a fresh engine with the same random sequence for each test, saved files in a
+/// temp folder, and the loader's field setters (tests/Layout/Loader.cs).
 /// </summary>
 public abstract class Host : IDisposable
 {
@@ -20,6 +20,7 @@ public abstract class Host : IDisposable
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
         Debug.WriteToConsole = false;
         EngineLoop.Reset();
+        UnityEngine.Random.InitState(1);
     }
 
     public void Dispose()
