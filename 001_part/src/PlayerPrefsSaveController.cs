@@ -35,9 +35,9 @@ public class PlayerPrefsSaveController : MonoBehaviour
                     }
                     var intReactiveScriptable = (fieldConfig.ReactiveScriptable as IntReactiveScriptable);
                     // The default is cast to dynamic so that the GetInt overload is chosen at
-                    // runtime. If DefaultValue does not hold an int, this throws at runtime
-                    // instead of failing to compile.
-                    intReactiveScriptable.SetValue(PlayerPrefs.GetInt(fieldConfig.Key, (dynamic)fieldConfig.DefaultValue));
+                    // runtime. Unity does not serialize an object field, so a missing default
+                    // falls back to the getter's own.
+                    intReactiveScriptable.SetValue(PlayerPrefs.GetInt(fieldConfig.Key, (dynamic)(fieldConfig.DefaultValue ?? 0)));
                     break;
                 case FieldType.Float:
                     if (fieldConfig.ReactiveScriptable is FloatReactiveScriptable == false)
@@ -48,7 +48,7 @@ public class PlayerPrefsSaveController : MonoBehaviour
                     var floatReactiveScriptable = (fieldConfig.ReactiveScriptable as FloatReactiveScriptable);
                     // This needs a boxed float default. A boxed int or double here fails overload
                     // resolution at runtime.
-                    floatReactiveScriptable.SetValue(PlayerPrefs.GetFloat(fieldConfig.Key, (dynamic)fieldConfig.DefaultValue));
+                    floatReactiveScriptable.SetValue(PlayerPrefs.GetFloat(fieldConfig.Key, (dynamic)(fieldConfig.DefaultValue ?? 0f)));
                     break;
                 case FieldType.String:
                     if (fieldConfig.ReactiveScriptable is StringReactiveScriptable == false)
@@ -82,7 +82,7 @@ public class PlayerPrefsSaveController : MonoBehaviour
         public FieldType FieldType;
         /// <summary>
         /// Declared as object so that one config type can carry int, float or string defaults. Its
-        /// runtime type must match FieldType.
+        /// runtime type must match FieldType; Unity leaves it null.
         /// </summary>
         public object DefaultValue;
     }

@@ -18,7 +18,10 @@ public class TemporalStateGlobalEvent : BooleanGlobalEvent
             return;
         base.Active();
         if (_timer == null)
+        {
             _timer = new GameObject(name + "Timer").AddComponent<CoroutineHolder>();
+            DontDestroyOnLoad(_timer.gameObject);
+        }
         _timer.StartCoroutine(LapseRoutine());
     }
 

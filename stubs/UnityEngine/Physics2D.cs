@@ -50,6 +50,8 @@ namespace UnityEngine
 
         public Vector2 velocity { get; set; }
 
+        private Vector2 _pendingVelocity;
+
         public float angularVelocity { get; set; }
 
         public RigidbodyType2D bodyType
@@ -128,7 +130,8 @@ namespace UnityEngine
         {
             if (m_BodyType != RigidbodyType2D.Dynamic)
                 return;
-            velocity += mode == ForceMode2D.Impulse ? force / m_Mass : force / m_Mass * Time.fixedDeltaTime;
+            // As in Unity, a force waits for the body's next physics step.
+            _pendingVelocity += mode == ForceMode2D.Impulse ? force / m_Mass : force / m_Mass * Time.fixedDeltaTime;
         }
 
         public void AddTorque(float torque) => angularVelocity += torque / m_Mass * Time.fixedDeltaTime;
@@ -149,7 +152,8 @@ namespace UnityEngine
         {
             if (m_BodyType == RigidbodyType2D.Static || !m_Simulated)
                 return;
-            var v = velocity;
+            var v = velocity + _pendingVelocity;
+            _pendingVelocity = Vector2.zero;
             if (m_BodyType == RigidbodyType2D.Dynamic)
             {
                 v += Physics2D.gravity * m_GravityScale * dt;

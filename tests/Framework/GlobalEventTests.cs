@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class GlobalEventTests : Host
@@ -81,7 +82,10 @@ public class GlobalEventTests : Host
         var alarm = ScriptableObject.CreateInstance<TemporalStateGlobalEvent>();
         Set(alarm, "_duration", 1f);
         Assert.True(alarm.TryActiveState());
-        EngineLoop.Run(0.9f);
+        EngineLoop.RegisterScene("Next", () => { });
+        EngineLoop.Run(0.2f);
+        SceneManager.LoadScene("Next");
+        EngineLoop.Run(0.7f);
         Assert.True(alarm.IsActivate());
         EngineLoop.Run(0.2f);
         Assert.False(alarm.IsActivate());

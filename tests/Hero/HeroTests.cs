@@ -86,6 +86,11 @@ public class HeroTests : Host
         EngineLoop.Run(0.2f);
         var walked = _hero.transform.position.x - start;
 
+        // The dash starts on the frame before one without a physics step (one in six at 60 fps);
+        // its force still counts at the next step.
+        for (var fixedTime = -1f; fixedTime != Time.fixedTime; EngineLoop.Step())
+            fixedTime = Time.fixedTime;
+        EngineLoop.Run(4 * EngineLoop.FrameTime);
         start = _hero.transform.position.x;
         Press("Dash");
         Assert.True(_hero.Dash.IsDashing());

@@ -33,24 +33,24 @@ public class PlayerPrefsTests : Host
         var name = Loader.Asset<StringReactiveScriptable>();
         var controller = Make<PlayerPrefsSaveController>();
         var configs = (IList)Get(controller, "_fieldConfigs");
-        configs.Add(Config("Vibration", vibration, "Int", 0));
-        configs.Add(Config("MusicVolume", volume, "Float", 0.8f));
-        configs.Add(Config("PlayerName", name, "String", ""));
+        volume.SetValue(0.8f);
+        configs.Add(Config("Vibration", vibration, "Int"));
+        configs.Add(Config("MusicVolume", volume, "Float"));
+        configs.Add(Config("PlayerName", name, "String"));
         EngineLoop.Step();
 
         Assert.Equal(1, vibration.Value);
-        Assert.Equal(0.8f, volume.Value);
+        Assert.Equal(0f, volume.Value);
         Assert.Equal("Telri", name.Value);
     }
 
-    private static object Config(string key, TypeReactiveScriptable setting, string fieldType, object defaultValue)
+    private static object Config(string key, TypeReactiveScriptable setting, string fieldType)
     {
         var type = typeof(PlayerPrefsSaveController).GetNestedType("SaveFieldConfig", BindingFlags.NonPublic);
         var kind = typeof(PlayerPrefsSaveController).GetNestedType("FieldType", BindingFlags.NonPublic);
         var config = Activator.CreateInstance(type);
         Set(config, "Key", key);
         Set(config, "ReactiveScriptable", setting);
-        Set(config, "FieldType", Enum.Parse(kind, fieldType));
-        return Set(config, "DefaultValue", defaultValue);
+        return Set(config, "FieldType", Enum.Parse(kind, fieldType));
     }
 }
