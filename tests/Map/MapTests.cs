@@ -31,6 +31,17 @@ public class MapTests : Host
         EngineLoop.Step();
     }
 
+    private static Text WalkToTheBuddyAndTalk(MapLayout.Map map)
+    {
+        Press("MoveHorizontal", -1f);
+        EngineLoop.Run(1.5f);
+        Press("MoveVertical", -1f);
+        EngineLoop.Run(1.5f);
+        Press("MenuConfirm");
+        EngineLoop.Run(0.5f);
+        return map.Talk.transform.Find("Line").GetComponent<Text>();
+    }
+
     private static void At(Vector3 expected, Component c)
         => Assert.True((expected - c.transform.position).magnitude < 1e-3f, c.name + " at " + c.transform.position + ", expected " + expected);
 
@@ -97,13 +108,7 @@ public class MapTests : Host
         Assert.Equal(MapLayout.Buddy1, first.BuddyUID);
         At(map.Rb.BuddyPivor.position, first);
 
-        Press("MoveHorizontal", -1f);
-        EngineLoop.Run(1.5f);
-        Press("MoveVertical", -1f);
-        EngineLoop.Run(1.5f);
-        Press("MenuConfirm");
-        EngineLoop.Run(0.5f);
-        var line = map.Talk.transform.Find("Line").GetComponent<Text>();
+        var line = WalkToTheBuddyAndTalk(map);
         Assert.Equal("Hi! I am Bolt.", line.text);
         Press("MenuConfirm");
         EngineLoop.Run(0.5f);
@@ -170,13 +175,7 @@ public class MapTests : Host
     public void BuddyTalk_LaterVisitSkipsTheGreeting_CancelSaysGoodbyeAndKeepsTheBuddy()
     {
         var map = Open(s => s.OpenBuddies[0].MapInformation.PlayerHasInteracted = true);
-        Press("MoveHorizontal", -1f);
-        EngineLoop.Run(1.5f);
-        Press("MoveVertical", -1f);
-        EngineLoop.Run(1.5f);
-        Press("MenuConfirm");
-        EngineLoop.Run(0.5f);
-        var line = map.Talk.transform.Find("Line").GetComponent<Text>();
+        var line = WalkToTheBuddyAndTalk(map);
         Assert.Equal("Shall I come along?", line.text);
 
         Press("MenuCancel");
