@@ -254,7 +254,7 @@ public class BossEnemy : WorldObject
     private void ExecuteState(BossState state)
     {
         // Once disabled, including after death, no new state routine is started.
-        if (!_enable) return;
+        if (!_enable || state == null) return;
         _currentState = state;
         var entry = state.PickNextAndUpdateRoutines();
         RoutineManager.Execute(entry.Routine, this, FinishCurrentRoutine);
@@ -285,9 +285,9 @@ public class BossEnemy : WorldObject
             }
         }
         
-        // If no state matches the current health, nextState is null and ExecuteState dereferences
-        // it.
-        ExecuteState(nextState);
+        // If no state matches the current health, the current state carries on; with neither, no
+        // routine starts.
+        ExecuteState(nextState ?? _currentState);
     }
 
     public void ActiveShotSpawnByName(string spawnName)
@@ -305,12 +305,12 @@ public class BossEnemy : WorldObject
             OnBossKilled.Setup(this);
             OnBossKilled.Trigger();
             RoutineManager.Execute(_endRoutine, this, FinishBoss);
-            // Dying is still false here, so this always sets _enable to true; Dying is then set so
+            // State routines are disabled after death; Dying is then set so
             // later damage skips this branch.
-            _enable = Dying == false; 
+            _enable = false; 
             Dying = true;
         }
-        else
+        else if (Dying == false)
         {
             if (TryExecuteTranstitionBeforeDamage()) return;
             

@@ -60,6 +60,22 @@ public class BossBrainTests : Host
     }
 
     [Fact]
+    public void Boss_WhoseHpFallsBetweenTheBandsOfItsStates_KeepsRunningTheRoutinesOfItsCurrentState()
+    {
+        var prefab = Boss();
+        Set(prefab, "_states", new List<BossState> { State(67f, 100f, Routine(Mark("A"))), State(0f, 33f, Routine(Mark("C"))) });
+        var boss = Object.Instantiate(prefab);
+
+        boss.StartBoss();
+        EngineLoop.Run(0.2f);
+        Hit(boss);
+        EngineLoop.Step();
+        var count = _log.Count;
+        EngineLoop.Run(0.2f);
+        Assert.True(_log.Count > count + 2 && _log.All(x => x == "A"));
+    }
+
+    [Fact]
     public void Boss_PicksOnlyTheRoutinesTheirSwitchAllows_AndASwitchChoosesARoutinesActions()
     {
         var on = Asset<BooleanGlobalEvent>();
