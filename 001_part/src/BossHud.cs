@@ -125,6 +125,7 @@ public class BossHud : MonoBehaviour
                     
                 return _lifeBar.fillAmount >= 1;
             }));
+            Time.timeScale = 1;
             StartCoroutine(ExecuteAfter(1,
                 () =>
                 {
