@@ -120,7 +120,7 @@ public class BossLuchanukiTransitionController : MonoBehaviour
   private void KillIllusions() {
     for (int i = 0; i < _illusionManagers.Count; i++) {
       // Illusions may have been destroyed already, so destroyed entries are skipped.
-      if (_illusionManagers[i]?.gameObject != null) {
+      if (_illusionManagers[i] != null) {
         WorldObject worldObject = _illusionManagers[i].gameObject.GetComponent<WorldObject>();
         if (worldObject != null) {
           worldObject.DestroyThis();
