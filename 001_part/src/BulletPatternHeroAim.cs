@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -9,9 +10,11 @@ public class BulletPatternHeroAim : BulletPatternBase
     [SerializeField] protected float _releaseTargetTime = 0.3f;
 
     /// <summary>
-    /// Stays held after a shot until ReleaseTarget runs, _releaseTargetTime seconds later.
+    /// Stays held after a shot until its release runs, _releaseTargetTime seconds later.
     /// </summary>
     protected Transform _target;
+
+    private readonly Queue<Transform> _pendingReleases = new Queue<Transform>();
 
     public virtual void GetTarget()
     {
@@ -21,20 +24,28 @@ public class BulletPatternHeroAim : BulletPatternBase
     protected override bool ShotLogicRoutine(IBullet bullet, BulletConfig config)
     {
         GetTarget();
+        if (_target == null)
+            return false;
         
         bullet.gameObject.SetActive(true);
-        // No null check: with no registry or no target found, _target.position throws.
+        // _target is known to be non-null here.
         bullet.AimShot(_target.position, float.MinValue);
         bullet.ModifySpeed(config.SpeedModifier);
 
-        Invoke(nameof(ReleaseTarget), _releaseTargetTime);
+        _pendingReleases.Enqueue(_target);
+        Invoke(nameof(ReleaseQueuedTarget), _releaseTargetTime);
 
         return true;
     }
     
     /// <summary>
-    /// Called through Invoke; it releases whatever _target holds at that moment, which may have
-    /// changed by then.
+    /// Releases whatever _target holds at that moment.
     /// </summary>
     public void ReleaseTarget() => _gameTargetAim.ReleaseAimTarget(_target);
+
+    private void ReleaseQueuedTarget()
+    {
+        if (_pendingReleases.Count > 0)
+            _gameTargetAim.ReleaseAimTarget(_pendingReleases.Dequeue());
+    }
 }
