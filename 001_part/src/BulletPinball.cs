@@ -51,11 +51,13 @@ public class BulletPinball : CrescentBulletBall
         public PinBallGravityConfig Clone()
         {
             PinBallGravityConfig clon = new PinBallGravityConfig();
+            clon.DefaultGravityValue = DefaultGravityValue;
+            clon.DefaultMinimumXStrikeForce = DefaultMinimumXStrikeForce;
             clon.Relations = new List<PinBallGravityRelation>();
 
             foreach (PinBallGravityRelation item in Relations)
             {
-                clon.Relations.Add(new PinBallGravityRelation() { StrikeCount = item.StrikeCount, GravityPull = item.GravityPull });
+                clon.Relations.Add(new PinBallGravityRelation() { StrikeCount = item.StrikeCount, GravityPull = item.GravityPull, MinimunXStrikeForce = item.MinimunXStrikeForce });
             }
             return clon;
         }
