@@ -182,6 +182,10 @@ public class ControlScreenManager : MonoBehaviour
 			{
 				map = controllerMap2;
 			}
+			if (map == null)
+			{
+				continue;
+			}
 			UpdateButtonActionElementByControllerMap(map, button);
 		}
 	}
