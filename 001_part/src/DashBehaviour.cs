@@ -93,12 +93,12 @@ public class DashBehaviour : MonoBehaviour
     private IEnumerator StopDirecionalDash()
     {
         var _curTime = 0f;
-        // The timer adds fixedDeltaTime once per rendered frame and skips paused frames, so real
-        // duration follows frame rate, not seconds.
+        // The timer adds the frame's deltaTime once per rendered frame and skips paused frames,
+        // so duration follows seconds, not frame rate.
         while (_curTime < _direcionalDashDuration)
         {
             if (!GameEnvironment.Paused)
-                _curTime += Time.fixedDeltaTime;
+                _curTime += Time.deltaTime;
 
             yield return new WaitForEndOfFrame();
         }
