@@ -26,8 +26,8 @@ public class DataService : Singleton<DataService>
         // Flag is cleared by any completed load, so a load started earlier is not repeated here.
         if (_needInitializeOnAwake)
         {
-            // Throws if the load failed, since Result is then null.
-            LoadGameData((result) => { result.Result.ForceInitializeCurrentSelected(); });
+            // Skipped if the load failed, since Result is then null.
+            LoadGameData((result) => { if (result.Success) result.Result.ForceInitializeCurrentSelected(); });
         }
     }
 
@@ -51,7 +51,10 @@ public class DataService : Singleton<DataService>
         {
             callBack.Invoke(task.Result);
             // Publishing the saved data fires subscribers such as TryFixSave on ReactiveSavedGame.
-            Instance.Save.SetValueAndForceNotify(task.Result.Result);
+            if (task.Result.Success)
+            {
+                Instance.Save.SetValueAndForceNotify(task.Result.Result);
+            }
             Debug.Log("[Data] Game Saved");
         });
     }
