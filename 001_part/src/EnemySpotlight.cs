@@ -176,6 +176,10 @@ public class EnemySpotlight : EnemyBase
 		else
 		{
 			_alarmStateGlobal?.TryActiveState();
+			if (_alarmStateGlobal.IsActivate())
+			{
+				AlertEnemyRoutine();
+			}
 		}
 	}
 

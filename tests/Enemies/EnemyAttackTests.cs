@@ -51,6 +51,29 @@ public class EnemyAttackTests : Host
     }
 
     [Fact]
+    public void SpotlightWithAGlobalAlarmSoundsItAndGoesToAlertOnSeeingTheHero()
+    {
+        Hero(new Vector3(4f, 0f, 0f));
+        var alarm = Loader.Asset<TemporalStateGlobalEvent>();
+        var spot = Enemy<EnemySpotlight>(new Vector3(0.6f, 0f, 0f), setup: e =>
+        {
+            var light = Part<DynamicLight>(e, "Light");
+            light.transform.localPosition = new Vector3(4.4f, 0f, 0f);
+            light.LightRadius = 2f;
+            Set(e, "_dynamicLight", light);
+            Set(e, "_rotateBehaviour", Set(e.gameObject.AddComponent<RotateBehaviour>(), "_initOnStart", false));
+            Set(e, "_timeToActiveLight", 0.5f);
+            Set(e, "_alarmStateGlobal", alarm);
+        });
+        alarm.AfterExecute.Register(spot.OnAlarmChange);
+
+        spot.OnFinishEntryPath();
+        EngineLoop.Run(1.5f);
+        Assert.True(alarm.IsActivate());
+        Assert.Equal(EnemySpotlightState.Alert, spot.CurrentState);
+    }
+
+    [Fact]
     public void MonkeyStatueRainsMonkeysSomeOfThemRealAndSwapsStanceEachAttack()
     {
         var monkey = Bullet<BulletMonkey>();
