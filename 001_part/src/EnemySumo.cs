@@ -195,11 +195,13 @@ public class EnemySumo : EnemyBase
                     OnColliderWithWalls(other.transform);
                 break;
             case EnemySumoState.Hurt:
-                StopAllCoroutines();
                 // While Hurt, touching the hero does nothing. Only non-hero colliders cause a
                 // stun.
                 if (hero == null)
+                {
+                    StopAllCoroutines();
                     OnColliderWithWalls(other.transform);
+                }
                 break;
             case EnemySumoState.Stun:
                 OnColliderWithWalls(other.transform);

@@ -99,4 +99,24 @@ public class EnemyChaseTests : Host
         Assert.Equal(new[] { "Orbit", "Telegraph", "Attack", "Wait", "Walk" }, states.GetRange(0, 5));
         Assert.True(_hero.transform.position.x < -0.5f);
     }
+
+    [Fact]
+    public void PushedSumoTouchingTheHeroWhileHurtStillRecoversToWalk()
+    {
+        var sumo = Enemy<EnemySumo>(new Vector3(4f, 0f, 0f), setup: e =>
+        {
+            Walker(e, 2f);
+            Set(e, "_flipBehaviour", Set(e.gameObject.AddComponent<FlipBehaviour>(), "_flipObj", e.transform));
+            Set(e, "_recoveryTimeAfterStrike", 0.5f);
+        });
+        var states = new List<string>();
+        ((StringGameEvent)Get(sumo, "_onStateChange")).Register(states.Add);
+
+        sumo.OnPush(PushInfo.CreatePushInfo(new GameObject("Ball"), 1f, Vector2.left));
+        EngineLoop.Step();
+        sumo.OnTriggerCollider(_hero.GetComponent<Collider2D>());
+        EngineLoop.Run(1f);
+
+        Assert.Equal(new[] { "Hurt", "Walk" }, states);
+    }
 }
