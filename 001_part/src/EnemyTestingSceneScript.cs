@@ -216,9 +216,11 @@ public class EnemyTestingSceneScript : MonoBehaviour {
             var wave = prefab.GetComponent<WaveObject>();
             shooter.SetAttackInLoop(true);
             // Looping attack starts only once the entry path is done.
-            wave.OnEntryPathFinish.Register(() => {
-                shooter.TryAttack();
-            });
+            if (wave != null) {
+                wave.OnEntryPathFinish.Register(() => {
+                    shooter.TryAttack();
+                });
+            }
         }
         if (_UsePathToggle.isOn) {
             var wave = prefab.GetComponent<WaveObject>();
@@ -269,7 +271,9 @@ public class EnemyTestingSceneScript : MonoBehaviour {
                 continue;
             }
             var wave = _tempEnemy.GetComponent<WaveObject>();
-            wave.MoveToNextPath();
+            if (wave != null) {
+                wave.MoveToNextPath();
+            }
         }
     }
 
@@ -297,6 +301,9 @@ public class EnemyTestingSceneScript : MonoBehaviour {
             Destroy(hero.gameObject);
         }
         
+        if (_currentLevel != null) {
+            _currentLevel.ForceDestroy();
+        }
         _currentLevel = Instantiate(_environment);
         _currentLevel.Setup(_levels[_levelsDropdown.value - 1]);
         _currentLevel.Build();
