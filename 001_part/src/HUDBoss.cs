@@ -17,6 +17,7 @@ public class HUDBoss : MonoBehaviour
     [SerializeField] private float _changeHpSpeed = 3f;
 	[SerializeField] private VoidGameEvent _onProcessPresentation = new VoidGameEvent();
 	private LevelBackground gameBg;
+	private Coroutine _lifeChangeRoutine;
 
 
 	public void Setup(BossManager bossManager, LevelBackground bg)
@@ -71,9 +72,8 @@ public class HUDBoss : MonoBehaviour
         
         _bossInfoGroup.SetActive(true);
         
-        // Two coroutines are started here; a later hp change calls StopAllCoroutines and also
-        // cancels EndApresentation.
-        StartCoroutine(ProcessLifeChange(_boss.SharedDamageable.Hp));
+        // Two coroutines are started here; a later hp change restarts only the bar tween.
+        OnLifeChange(_boss.SharedDamageable.Hp);
         StartCoroutine(EndApresentation(versusScreen, finishAction));
     }
 
@@ -95,8 +95,8 @@ public class HUDBoss : MonoBehaviour
     private void OnLifeChange(int currenLife)
     {
         // Restarts the tween toward the newest hp, dropping any older target.
-        StopAllCoroutines();
-        StartCoroutine(ProcessLifeChange(currenLife));
+        if (_lifeChangeRoutine != null) StopCoroutine(_lifeChangeRoutine);
+        _lifeChangeRoutine = StartCoroutine(ProcessLifeChange(currenLife));
     }
 
     private IEnumerator ProcessLifeChange(int currenLife)

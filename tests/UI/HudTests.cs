@@ -133,6 +133,19 @@ public class HudTests : Host
     }
 
     [Fact]
+    public void TheBossPresentationStillFinishesWhenTheBossIsHitWhileItRuns()
+    {
+        var hud = Level<HUDBoss>(true);
+        var boss = Object.FindObjectOfType<BossManager>().Boss;
+        var presented = 0;
+        boss.OnFinishApresentation.Register(() => presented++);
+        Hit(boss.SharedDamageable);
+        EngineLoop.Run(2f);
+        Assert.Equal(1, presented);
+        Assert.Equal(2f, ((Slider)Get(hud, "_bossLife")).value, 2);
+    }
+
+    [Fact]
     public void AnEnemysHpBarAndTheTimelineInfoShowOnDemand()
     {
         var bar = Level<HUDEnemyHp>();
