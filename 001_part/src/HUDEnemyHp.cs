@@ -37,6 +37,8 @@ public class HUDEnemyHp : MonoBehaviour
 		_enemyHpInfoGroup.SetActive(true);
 		OnStartShowHpBar.Trigger();
 
+		// A tween left from an earlier enemy would pull the bar toward that enemy's hp.
+		StopAllCoroutines();
 		StartCoroutine(ProcessLifeChange(enemyBase.GetDamageableBehaviour().Hp));
 	}
 	private void OnLifeChange(int currenLife)
@@ -49,10 +51,14 @@ public class HUDEnemyHp : MonoBehaviour
 	private IEnumerator ProcessLifeChange(int currenLife)
 	{
 		// Ends only when the value equals the target exactly.
-		while (_lifeSlider.value != currenLife)
+		float target = Mathf.Clamp(currenLife, _lifeSlider.minValue, _lifeSlider.maxValue);
+		while (_lifeSlider.value != target)
 		{
 			yield return new WaitForEndOfFrame();
-			_lifeSlider.value = iTween.FloatUpdate(_lifeSlider.value, currenLife, _changeHpSpeed);
+			float previous = _lifeSlider.value;
+			_lifeSlider.value = iTween.FloatUpdate(previous, target, _changeHpSpeed);
+			if (_lifeSlider.value == previous && Time.deltaTime > 0f)
+				_lifeSlider.value = target;
 		}
 	}
 
