@@ -114,10 +114,11 @@ public class HUDHpFollowBehaviour : MonoBehaviour
 
 	private IEnumerator Show()
 	{		
-		// Calling Show while already showing only restarts the show timer.
+		// Calling Show while already showing restarts the show timer and restores full alpha.
 		if (_isShowing)
 		{
 			_timeShowing = 0f;
+			_canvasGroup.alpha = 1f;
 		}
 		else
 		{	
