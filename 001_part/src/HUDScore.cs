@@ -76,9 +76,17 @@ public class HUDScore : MonoBehaviour
 
         while (_currentScore != score)
         {
-            // Rounding up ensures it reaches the target when counting upward, e.g. 100.2 becomes
-            // 101, so the loop ends.
-            _currentScore = Mathf.CeilToInt(iTween.FloatUpdate(_currentScore, score, _incrementSpeed));
+            // Rounding away from the current value and stepping at least one unit, clamped to the
+            // target, ensures it reaches the target in either direction, so the loop ends.
+            float eased = iTween.FloatUpdate(_currentScore, score, _incrementSpeed);
+            if (score > _currentScore)
+            {
+                _currentScore = Math.Max(_currentScore + 1, Math.Min(score, (long)Math.Ceiling(eased)));
+            }
+            else
+            {
+                _currentScore = Math.Min(_currentScore - 1, Math.Max(score, (long)Math.Floor(eased)));
+            }
 
             _scoreText.text = string.Format("{0:000000000}", _currentScore);
             yield return endOfFrame;
