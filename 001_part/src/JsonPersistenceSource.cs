@@ -48,15 +48,24 @@ public class JsonPersistenceSource : MonoBehaviour, IDataSource
         }
 
 
-        // Append mode over a file just moved away writes a fresh file.
-        StreamWriter writer = new StreamWriter(SavedFile, true);
+        try
+        {
+            var json = JsonConvert.SerializeObject(data);
+            // Append mode over a file just moved away writes a fresh file.
+            using (StreamWriter writer = new StreamWriter(SavedFile, true))
+            {
+                writer.Write(json);
+            }
+        }
+        catch (Exception e)
+        {
+            task.Error(e.Message);
+            task.FinishTask(new DataResult<GameData>(null, false));
+            throw;
+        }
 
-        var json = JsonConvert.SerializeObject(data);
-        var task2 = writer.WriteAsync(json);
-        while (!task2.IsCompleted) yield return null;
-
-        writer.Close();
         task.FinishTask(new DataResult<GameData>(data, true));
+        yield break;
     }
 
     public DataTask<GameData> LoadGameData()
@@ -94,6 +103,7 @@ public class JsonPersistenceSource : MonoBehaviour, IDataSource
     {
         // The current file goes to the backup, so after a delete the backup still holds the last
         // save.
+        if (!File.Exists(SavedFile)) return;
         if (File.Exists(BackupFile)) File.Delete(BackupFile);
         File.Move(SavedFile, BackupFile);
         File.Delete(SavedFile);
