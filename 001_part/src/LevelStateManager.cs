@@ -41,10 +41,14 @@ public class LevelStateManager : MonoBehaviour
             _levelState |= addState;
         }
 
-        // Prevents duplicates; a missing info asset adds a null entry to the list.
+        // Prevents duplicates; a missing info asset adds nothing to the list.
         if (!_activeLevelStates.Exists(x=> x.LevelState == addState))
         {
-            _activeLevelStates.Add(GetLevelStateInfo(addState));
+            LevelStateInfo info = GetLevelStateInfo(addState);
+            if (info != null)
+            {
+                _activeLevelStates.Add(info);
+            }
         }
     }
 
