@@ -47,9 +47,9 @@ public class MagneticBehaviour : MonoBehaviour
                 if (dist <= 0f) continue;
                 // Moves the pickup a fraction of the way toward this object, scaled by force times
                 // the pickup's own magnet force over distance; with force 10, magnet force 0.33
-                // and distance 5 it covers 0.66 of the gap. The factor is unclamped, so once force
-                // times magnet force exceeds the distance the pickup overshoots past the centre.
-                pos = Vector2.LerpUnclamped(pos, position, (_force * r.MagnetForce) / dist);
+                // and distance 5 it covers 0.66 of the gap. The factor is clamped to 1, so once force
+                // times magnet force exceeds the distance the pickup lands on the centre.
+                pos = Vector2.LerpUnclamped(pos, position, Mathf.Clamp01((_force * r.MagnetForce) / dist));
                 r.gameObject.transform.position = pos;
             }
         }
