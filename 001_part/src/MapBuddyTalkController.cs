@@ -61,23 +61,25 @@ public class MapBuddyTalkController : MonoBehaviour
     public VoidGameEvent OnPlayerInteractWithBuddy;
 
     /// <summary>
-    /// Subscriptions are made in Awake but disposed here, so after the first disable the
-    /// character-selection sprites stop following _player1WithRb.
+    /// Subscriptions are made in OnEnable and cleared here, so the character-selection sprites
+    /// follow _player1WithRb whenever the panel is enabled.
     /// </summary>
     private void OnDisable()
     {
-        _disposable.Dispose();
-    }
-
-    private void Awake()
-    {
-        // Keeps the two selection portraits matched to which character player 1 controls.
-        _disposable.Add(_player1WithRb.Subscribe(OnPlayerChangeCharacter));
+        _disposable.Clear();
     }
 
     private void OnEnable()
     {
+        // Keeps the two selection portraits matched to which character player 1 controls.
+        _disposable.Add(_player1WithRb.Subscribe(OnPlayerChangeCharacter));
         ResetValues();
+    }
+
+    private static string GetBuddyIdPrefix(string id)
+    {
+        int index = id.IndexOf("lvl", System.StringComparison.OrdinalIgnoreCase);
+        return index < 0 ? id : id.Substring(0, index);
     }
 
     private void OnPlayerChangeCharacter(bool player1WithRb)
@@ -109,10 +111,9 @@ public class MapBuddyTalkController : MonoBehaviour
             return false;
         }
 
-        // Matches on the id prefix before "lvl", so "fooLvl2" style ids of one companion share a
-        // config. Both ids must contain "lvl": IndexOf returns -1 otherwise and Substring(0, -1)
-        // throws.
-        _selectedBuddyState = _buddyStateImagesConfig.Find((x) => x.BuddyId.Substring(0, x.BuddyId.IndexOf("lvl", System.StringComparison.Ordinal)) == wayPoint.BuddyUID.Substring(0, wayPoint.BuddyUID.IndexOf("lvl", System.StringComparison.Ordinal)));
+        // Matches on the id prefix before "lvl", ignoring case, so "fooLvl2" style ids of one
+        // companion share a config. An id without "lvl" is compared whole.
+        _selectedBuddyState = _buddyStateImagesConfig.Find((x) => GetBuddyIdPrefix(x.BuddyId) == GetBuddyIdPrefix(wayPoint.BuddyUID));
         if (_selectedBuddyState == null)
         {
             Debug.Log("Don't can find BuddyStateImageConfig for id \"" + wayPoint.BuddyUID + "\"");
