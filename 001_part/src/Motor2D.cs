@@ -242,6 +242,7 @@ public class Motor2D : MonoBehaviour, IMotor
         {
             transform.position = Vector3.Lerp(originalPosition, destination, currentTime / time);
             yield return null;
+            if (_state == MotorState.Freezed) yield break;
             currentTime += Time.deltaTime;
         }
 
@@ -272,6 +273,7 @@ public class Motor2D : MonoBehaviour, IMotor
 
     public void Freeze()
     {
+        _addMoveSpeed = false;
         _state = MotorState.Freezed;
     }
 
