@@ -33,6 +33,11 @@ public class PostProcessingCustomStack : MonoBehaviour
 
 	void PopulateRenderSource() 
 	{
+		foreach (RenderTexture oldTexture in _renderTextures)
+		{
+			oldTexture.Release();
+			Destroy(oldTexture);
+		}
 		_renderTextures.Clear();
 
 		// Needs one fewer intermediate than materials. For example, 3 materials use 2
