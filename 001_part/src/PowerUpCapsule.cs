@@ -70,9 +70,9 @@ public class PowerUpCapsule : CollectableBase
     //called by powerupcapsuledata to restore capsule data
     public void ConfigureByString(string dataProfileCurrentPowerUp)
     {
-        // Leaves the current entry null when the Id is not found, and does not update the
-        // animator.
+        // Leaves the current entry null when the Id is not found.
         currentPowerUp = _powerUps.FirstOrDefault(x => x.PowerUp.Id == dataProfileCurrentPowerUp);
+        if (currentPowerUp != null) RenderPowerUp();
     }
 
     public void FixedUpdate()
