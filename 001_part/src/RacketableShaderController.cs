@@ -57,7 +57,8 @@ public class RacketableShaderController : MonoBehaviour
 	{
         if (!AutoPlay || !_materialAdded) return;
 
-        _oldMaterial = _spriteRenderer.material;
+        if (_effectRoutine == null)
+            _oldMaterial = _spriteRenderer.material;
         _spriteRenderer.material = RacketableMaterial;
         _effectRoutine = StartCoroutine(ApplyShaderProgress());
     }
@@ -76,8 +77,11 @@ public class RacketableShaderController : MonoBehaviour
             Debug.Log("OnWillRenderObject");
         _materialAdded = true;
         _progress = 0;
-        _oldMaterial = _spriteRenderer.material;
+        if (_effectRoutine == null)
+            _oldMaterial = _spriteRenderer.material;
         _spriteRenderer.material = RacketableMaterial;
+        if (_effectRoutine != null)
+            StopCoroutine(_effectRoutine);
         _effectRoutine = StartCoroutine(ApplyShaderProgress());
     }
 
