@@ -160,9 +160,9 @@ public class RotateBehaviour : MonoBehaviour
 
                 if (_dontRotateVisual)
                 {
-                    // Resets the local rotation after RotateAround so the object orbits the pivot
+                    // Resets the world rotation after RotateAround so the object orbits the pivot
                     // while its visual facing stays fixed.
-                    currentObj.localRotation = initialRotation;
+                    currentObj.rotation = initialRotation;
                 }
             }
 
