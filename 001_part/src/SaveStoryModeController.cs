@@ -78,14 +78,14 @@ public class SaveStoryModeController : MonoBehaviour
     }
 
     /// <summary>
-    /// Rebuilds from the current data and focuses the first slot, or clears focus when there are
+    /// Rebuilds from the current data and focuses the first slot, or the empty slot when there are
     /// none.
     /// </summary>
     public void UpdateSavesByCurrentSave()
     {
         InternalUpdateSaves(_currentSave.Value);
 
-        EventSystem.SetSelectedGameObject(_slots.FirstOrDefault()?.gameObject);
+        EventSystem.SetSelectedGameObject(_slots.Count > 0 ? _slots[0].gameObject : _emptyReference.gameObject);
     }
 
     private void OnDisable() { _disposable?.Dispose(); }
@@ -120,7 +120,8 @@ public class SaveStoryModeController : MonoBehaviour
     }
 
     /// <summary>
-    /// Matches the number of slot objects to saves.Count, then builds only slots not yet built.
+    /// Matches the number of slot objects to saves.Count, then builds slots not yet built or holding
+    /// a different save.
     /// Example: 3 saves and 1 slot adds 2 slots; 1 save and 3 slots hides and drops the first 2.
     /// </summary>
     public void Build(List<StorySave> saves)
@@ -166,10 +167,12 @@ public class SaveStoryModeController : MonoBehaviour
             {
                 SaveSlotObject currentSlot = _slots[i];
                 var            saveSlot    = currentSlot.GetComponent<StorySaveSlot>();
+                currentSlot.gameObject.SetActive(true);
 
-                // Built slots are skipped, so their handlers are never registered twice and their
-                // names are kept.
-                if (!saveSlot.IsBuilded)
+                // Built slots keep their handlers, so they are never registered twice; a built slot
+                // is only rebuilt when it holds a different save.
+                var isBuilded = saveSlot.IsBuilded;
+                if (!isBuilded || saveSlot.StorySave != saves[i])
                 {
                     var save = saves[i];
                     // Names are 1-based from list position: the save at index 0 is "Slot 1".
@@ -178,17 +181,20 @@ public class SaveStoryModeController : MonoBehaviour
 
                     // A second confirm deletes the slot if it was marked for delete, and loads it
                     // otherwise.
-                    saveSlot.SecondSelectionEvent.Register(
-                                                           () =>
-                                                           {
-                                                               if (saveSlot.SelectedForDelete)
-                                                                   DeleteSave(saveSlot);
-                                                               else
-                                                                   SelectSave(saveSlot);
-                                                           },
-                                                           () => saveSlot.gameObject == null ||
-                                                                 !saveSlot.gameObject.activeSelf ||
-                                                                 !saveSlot.gameObject.activeInHierarchy);
+                    if (!isBuilded)
+                    {
+                        saveSlot.SecondSelectionEvent.Register(
+                                                               () =>
+                                                               {
+                                                                   if (saveSlot.SelectedForDelete)
+                                                                       DeleteSave(saveSlot);
+                                                                   else
+                                                                       SelectSave(saveSlot);
+                                                               },
+                                                               () => saveSlot.gameObject == null ||
+                                                                     !saveSlot.gameObject.activeSelf ||
+                                                                     !saveSlot.gameObject.activeInHierarchy);
+                    }
                     
                     // Each newly built slot takes focus in turn, so the last one built ends up
                     // selected.

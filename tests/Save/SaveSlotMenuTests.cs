@@ -155,5 +155,19 @@ public class SaveSlotMenuTests : Host
         Assert.Equal(2, Slots(menu).Length);
     }
 
+    [Fact]
+    public void WithNoSavesConfirmingTheFocusedEmptySlotTwiceCreatesAndStartsASave()
+    {
+        Boot();
+        var menu = Menu();
+        Assert.Empty(Slots(menu));
+
+        Press("MenuConfirm");
+        Press("MenuConfirm");
+        Assert.Equal(new[] { "new save" }, _heard);
+        Assert.Single(SavedGame().Saves);
+        Assert.True(_context.Save.Value.TryGetCurrentStorySave(out _));
+    }
+
     private GameData SavedGame() => JsonConvert.DeserializeObject<GameData>(File.ReadAllText(Path.Combine(DataPath, "SaveSky.racket")));
 }
