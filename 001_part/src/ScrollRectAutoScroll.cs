@@ -124,12 +124,24 @@ public class ScrollRectAutoScroll : MonoBehaviour
 
             if (scrollLerpTime > maxLerpDuration)
             {
-                // Clamped, but the loop exits before applying this final value. The last position
-                // set is therefore the one from the previous step, just short of the target.
+                // Clamped, so the final value applied after the loop lands exactly on the target.
                 scrollLerpTime = maxLerpDuration;
             }
 
             yield return new WaitForFixedUpdate();
+        }
+
+        if (maxLerpDuration > 0.0f)
+        {
+            if (_lerpVertical)
+            {
+                ScrollVerticaLogic(maxLerpDuration);
+            }
+
+            if (_lerpHorizontal)
+            {
+                ScrollHorizontalLogic(maxLerpDuration);
+            }
         }
 
         _isScrolling = false;
