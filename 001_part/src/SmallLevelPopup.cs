@@ -45,8 +45,8 @@ public class SmallLevelPopup : MonoBehaviour
         }
 
         _scoreText.text = savedGameLevel.LevelScore.ToString();
-        // The character sprite ends up hidden on both branches.
-        _characterSpriteRenderer.gameObject.SetActive(false);
+        // The character sprite is shown for a level with saved data.
+        _characterSpriteRenderer.gameObject.SetActive(true);
     }
 
     public void UpdateCharacterOpenPopup()
@@ -54,6 +54,7 @@ public class SmallLevelPopup : MonoBehaviour
         // The bool is set before the trigger so the open animation starts with the right character
         // already chosen.
         AnimatorManager.SetBool("RB", _player1WithRb.Value);
+        _characterSpriteRenderer.sprite = _player1WithRb.Value ? _rbSprite : _rgSprite;
         AnimatorManager._TriggerAnimatorParam("Open");
     }
 
