@@ -23,13 +23,12 @@ public class SpawnObjectsBehaviour : MonoBehaviour
     {
         ProcessSpawn();
         var curDelay = 0f;
-        // With a zero delay this still yields nothing, and the restart below spawns again in the
-        // same frame without end.
-        while (curDelay < _spawnDelay)
+        // With a zero delay this still waits one fixed step before the restart below spawns again.
+        do
         {
             curDelay += Time.fixedDeltaTime;
             yield return new WaitForFixedUpdate();
-        }
+        } while (curDelay < _spawnDelay);
         
         StartCoroutine(SpawnLogic());
     }
