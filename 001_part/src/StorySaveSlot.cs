@@ -80,9 +80,9 @@ public class StorySaveSlot : SaveSlotObject
             WorldImage.sprite = _saveInformation.WorldBanner;
         }
         TimeSpan span = TimeSpan.FromSeconds(_storySave.GetTotalPlayedTime);
-        // Shows hours and minutes only; hh takes the hours part of the span, so 25 hours shows as
-        // "01:00".
-        TimeAndMinutes.text = span.ToString("hh':'mm");
+        // Shows hours and minutes only; hours are the total hours of the span, so 25 hours shows as
+        // "25:00".
+        TimeAndMinutes.text = ((int)span.TotalHours).ToString("00") + ":" + span.ToString("mm");
     }
 
     /// <summary>
