@@ -103,6 +103,12 @@ public class TilePathCurve
 
             sum += Time.fixedDeltaTime;
             currentMovement.CurrentSpeed += currentMovement.NormalizedAcceleration;
+            if (currentMovement.CurrentSpeed <= 0 && currentMovement.Acceleration <= 0)
+            {
+                // Speed can no longer grow, so the walker would never arrive; the same minimum as
+                // above keeps it advancing.
+                currentMovement.CurrentSpeed = .001f;
+            }
             progressPathPercent += currentMovement.NormalizedSpeed;
         }
 
