@@ -51,6 +51,8 @@ public class WaveInGame
         for (int i = 0; i < data.Tiles.Length; i++)
         {
             var tile = data.Tiles[i];
+            if (tile == null)
+                continue;
             tile.UpdateDelay(data.EntryDefaultDelay, data.MidDefaultDelay, data.EndDefaultDelay);
             var waveObject = tile.Spawn(
                 data.DefaultTriggerToLeave,
