@@ -127,6 +127,17 @@ public static class CameraTool
             _camLimits = new CameraLimits();
         }
 
+        if (cam != null)
+        {
+            return new Vector2[]
+            {
+                cam.ViewportToWorldPoint(new Vector2(0, 0)),
+                cam.ViewportToWorldPoint(new Vector2(1, 0)),
+                cam.ViewportToWorldPoint(new Vector2(1, 1)),
+                cam.ViewportToWorldPoint(new Vector2(0, 1))
+            };
+        }
+
         return _camLimits.GetWorldPoints();
     }
 
