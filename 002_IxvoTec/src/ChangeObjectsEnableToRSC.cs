@@ -19,13 +19,13 @@ public class ChangeObjectsEnableToRSC : RSComponentReader<BoolReactiveScriptable
 
     protected virtual void SetupObjectsEnableChange(TypeReactiveScriptable<UniRx.BoolReactiveProperty, bool> reactiveScriptable)
     {
-        reactiveScriptable.Subscribe(
+        _subscribes.Add(reactiveScriptable.Subscribe(
             (j) =>
             {
                 // The enable list follows the value and the disable list gets its inverse. True
                 // shows the first group and hides the second.
                 _gameObjectToEnable.ForEach(x => x.SetActive(j));
                 _gameObjectToDisable.ForEach(x => x.SetActive(!j));
-            });
+            }));
     }
 }
