@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Caches one WWW per URL so repeat requests reuse the same download instead of fetching again.
+/// Caches one WWW per URL so repeat requests reuse the same download instead of fetching again;
+/// a failed download is dropped so a later request fetches again.
 /// </summary>
 public class DownloadManager : Singleton<DownloadManager>
 {
@@ -34,8 +35,9 @@ public class DownloadManager : Singleton<DownloadManager>
                         return;
                     }
 
-                    Rect rect = new Rect(0, 0, www.texture.width, www.texture.height);
-                    Sprite s = Sprite.Create(www.texture, rect, rect.center);
+                    Texture2D tex = www.texture;
+                    Rect rect = new Rect(0, 0, tex.width, tex.height);
+                    Sprite s = Sprite.Create(tex, rect, rect.center);
                     callBack?.Invoke(s);
                 });
     }
@@ -61,6 +63,7 @@ public class DownloadManager : Singleton<DownloadManager>
 
         _cachedServer.Add(url, www);
         yield return www;
+        if (!string.IsNullOrEmpty(www.error)) _cachedServer.Remove(url);
         callBack(www);
     }
 }
