@@ -27,7 +27,7 @@ public abstract class RSComponentReader<W, T, J> : MonoBehaviour where W : TypeR
         set
         {
             // Old subscriptions are disposed before the asset is swapped and set up again.
-            _subscribes.Dispose();
+            _subscribes.Clear();
             _reactiveScriptable = value;
             InternalSetup();
         }
@@ -55,7 +55,7 @@ public abstract class RSComponentReader<W, T, J> : MonoBehaviour where W : TypeR
 
     public IDisposable Subscribe(Action<J> action)
     {
-        TypeReactiveScriptable<T, J> typeRs = _reactiveScriptable.GetReactiveScriptable<T, J>();
+        TypeReactiveScriptable<T, J> typeRs = _reactiveScriptable == null ? null : _reactiveScriptable.GetReactiveScriptable<T, J>();
 
         if (_reactiveScriptable == null
             || typeRs == null
