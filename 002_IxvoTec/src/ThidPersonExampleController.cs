@@ -37,7 +37,7 @@ public class ThidPersonExampleController : MonoBehaviour
             _transform.forward = motion;
         }
         // Gravity is added after normalizing, so it keeps its full strength.
-        motion += Physics.gravity;
+        motion = motion * MovementSpeed + Physics.gravity;
         // we have to multiplay it by delta time because move accepts variation
         _characterController.Move (motion * Time.deltaTime);
     }

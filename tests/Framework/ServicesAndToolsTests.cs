@@ -115,7 +115,7 @@ public class ServicesAndToolsTests : Host
         CnInputManager.RegisterVirtualAxis(horizontal);
         EngineLoop.Run(0.5f);
         CnInputManager.UnregisterVirtualAxis(horizontal);
-        Assert.InRange(player.transform.position.x, 0.45f, 0.55f);
+        Assert.InRange(player.transform.position.x, 4.5f, 5.5f);
         Assert.True(player.transform.position.y < 0f);
     }
 
