@@ -59,9 +59,9 @@ public abstract class ToggleRsc<W, T, J> : RSComponentReader<W, T, J> where W : 
         var indexOfItem = child.GetSiblingIndex() + 1;
         if (invert)
         {
-            // Inverted positions count from the end. With 4 children, sibling 0 becomes 3 and the
-            // last sibling becomes 0.
-            indexOfItem = childCount - indexOfItem;
+            // Inverted positions count from the end. With 4 children, sibling 0 becomes 4 and the
+            // last sibling becomes 1.
+            indexOfItem = childCount - indexOfItem + 1;
         }
 
         if (!ProgressBarLike)
