@@ -121,9 +121,9 @@ public class EnemySumo : EnemyBase
         _rotateBehaviour.StartRotate();
         while (true)
         {
-            // Adds fixedDeltaTime once per rendered frame, so real orbit length depends on frame
-            // rate. The counter is reset to 0 on exit so the next orbit starts fresh.
-            _currentOrbitTime += Time.fixedDeltaTime;
+            // Adds the frame's deltaTime once per rendered frame, so the orbit lasts _orbitTime
+            // seconds. The counter is reset to 0 on exit so the next orbit starts fresh.
+            _currentOrbitTime += Time.deltaTime;
             if (_currentOrbitTime >= _orbitTime)
             {
                 _currentOrbitTime = 0;
