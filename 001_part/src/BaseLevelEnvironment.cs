@@ -73,9 +73,9 @@ public abstract class BaseLevelEnvironment : MonoBehaviour
 
     protected virtual void OnDisable()
     {
-        // Disposing a CompositeDisposable also disposes anything added later, so the subscription
-        // is not rebuilt if the object is re-enabled.
-        _disposable.Dispose();
+        // Clearing disposes the subscription but keeps the container usable, so OnEnable subscribes
+        // again if the object is re-enabled.
+        _disposable.Clear();
     }
 
     #endregion

@@ -270,6 +270,6 @@ public class HUDPlayer : MonoBehaviour
     {
         StopAllCoroutines();
         // Disposed subscriptions are not rebuilt unless Setup runs again.
-        _disposable.Dispose();
+        _disposable.Clear();
     }
 }
