@@ -51,7 +51,8 @@ public class BulletPatternCone : BulletPatternHeroAim
         bullet.ModifySpeed(config.SpeedModifier);
         if (_heroTarget)
         {
-            Invoke(nameof(ReleaseTarget), _releaseTargetTime);
+            _pendingReleases.Enqueue(_target);
+            Invoke(nameof(ReleaseQueuedTarget), _releaseTargetTime);
         }
         return true;
     }

@@ -57,7 +57,8 @@ public class BulletPatternFieldViewTargetAim : BulletPatternHeroAim
         bullet.Shot(telegraphPosition, float.MinValue);
         bullet.ModifySpeed(config.SpeedModifier);
 
-        Invoke(nameof(ReleaseTarget), _releaseTargetTime);
+        _pendingReleases.Enqueue(_target);
+        Invoke(nameof(ReleaseQueuedTarget), _releaseTargetTime);
         return true;
     }
 

@@ -14,7 +14,7 @@ public class BulletPatternHeroAim : BulletPatternBase
     /// </summary>
     protected Transform _target;
 
-    private readonly Queue<Transform> _pendingReleases = new Queue<Transform>();
+    protected readonly Queue<Transform> _pendingReleases = new Queue<Transform>();
 
     public virtual void GetTarget()
     {
@@ -43,7 +43,7 @@ public class BulletPatternHeroAim : BulletPatternBase
     /// </summary>
     public void ReleaseTarget() => _gameTargetAim.ReleaseAimTarget(_target);
 
-    private void ReleaseQueuedTarget()
+    protected void ReleaseQueuedTarget()
     {
         if (_pendingReleases.Count > 0)
             _gameTargetAim.ReleaseAimTarget(_pendingReleases.Dequeue());
