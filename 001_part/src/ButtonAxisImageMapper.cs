@@ -353,7 +353,7 @@ public class ButtonAxisImageMapper : MonoBehaviour
         }
         else
         {
-            var maps = _keyboardControllerMap.ElementMapsWithAction(ActionName);
+            var maps = _keyboardControllerMap?.ElementMapsWithAction(ActionName) ?? new ActionElementMap[0];
             foreach (var map in maps)
             {
                 // The first binding that yields a key name is used.
@@ -375,8 +375,8 @@ public class ButtonAxisImageMapper : MonoBehaviour
         }
         else
         {
-            var gamepadTemplate = _joystickControllerMap.controller.GetTemplate<IGamepadTemplate>();
-            var maps = _joystickControllerMap.ElementMapsWithAction(ActionName);
+            var gamepadTemplate = _joystickControllerMap?.controller.GetTemplate<IGamepadTemplate>();
+            var maps = _joystickControllerMap?.ElementMapsWithAction(ActionName) ?? new ActionElementMap[0];
             foreach (var map in maps)
             {
                 // Joysticks without a gamepad template look up by element name; templated ones use
