@@ -102,10 +102,14 @@ public class HUDBoss : MonoBehaviour
     private IEnumerator ProcessLifeChange(int currenLife)
     {
         // Ends only when the value equals the target exactly.
-        while (_bossLife.value != currenLife)        
+        float target = Mathf.Clamp(currenLife, _bossLife.minValue, _bossLife.maxValue);
+        while (_bossLife.value != target)
         {
             yield return null;
-            _bossLife.value = iTween.FloatUpdate(_bossLife.value, currenLife, _changeHpSpeed);
+            float previous = _bossLife.value;
+            _bossLife.value = iTween.FloatUpdate(previous, target, _changeHpSpeed);
+            if (_bossLife.value == previous && Time.deltaTime > 0f)
+                _bossLife.value = target;
         }
     }
 
