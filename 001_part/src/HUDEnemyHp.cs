@@ -37,9 +37,8 @@ public class HUDEnemyHp : MonoBehaviour
 		_enemyHpInfoGroup.SetActive(true);
 		OnStartShowHpBar.Trigger();
 
-		// A tween left from an earlier enemy would pull the bar toward that enemy's hp.
-		StopAllCoroutines();
-		StartCoroutine(ProcessLifeChange(enemyBase.GetDamageableBehaviour().Hp));
+		// Like an hp change, this stops a tween left from an earlier enemy.
+		OnLifeChange(enemyBase.GetDamageableBehaviour().Hp);
 	}
 	private void OnLifeChange(int currenLife)
 	{
