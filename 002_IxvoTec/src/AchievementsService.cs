@@ -24,12 +24,12 @@ public class AchievementsService : Singleton<AchievementsService>
 
         DataBase.Initialize();
 
-        _source.Initialize(new AchievementsBaseUser());
+        _source.Initialize(AchievementsBaseUser.Data);
     }
 
     /// <summary>
     /// Re-runs Start. This resets every listed event's key to its default and initializes the
-    /// source again with a new user.
+    /// source again with the session's user.
     /// </summary>
     public static void RefreshInitialize()
     {

@@ -24,7 +24,7 @@ public class AnalyticsService : Singleton<AnalyticsService>
 
         AnalyticsDataBase.InitializeAnalytics();
 
-        _source.Initialize(new AnalyticsUser());
+        _source.Initialize(AnalyticsUser.Data);
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Linq;
 using System.Reflection;
 using Steamworks;
+using UniRx.Async;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using UnityEngine.Analytics;
@@ -116,5 +117,37 @@ public class AnalyticsAndAchievementsTests : Host
         _goals[1].SetValue(true);
         _levelEnd.UpdateCurrenteLevelCompleteInfos();
         Assert.Equal(new[] { "ACH_ALL_ORBS" }, SteamUserStats.Unlocked);
+    }
+
+    private class AnalyticsUserSpy : IAnalyticsSource
+    {
+        public AnalyticsUser User;
+        public override void Initialize(AnalyticsUser user) => User = user;
+        public override UniTask Process(AnalyticsInformation information) => UniTask.CompletedTask;
+    }
+
+    private class AchievementsUserSpy : IAchievementsSource
+    {
+        public AchievementsBaseUser User;
+        public override void Initialize(AchievementsBaseUser user) => User = user;
+        public override UniTask Process(AchievementsEvent achievementsEvent) => UniTask.CompletedTask;
+        public override UniTask Clear(AchievementsEvent achievementsEvent) => UniTask.CompletedTask;
+    }
+
+    [Fact]
+    public void BothServicesInitialiseTheirSourcesWithTheDeviceUserOfTheSession()
+    {
+        Level();
+        var analytics = AnalyticsService.Instance.gameObject.AddComponent<AnalyticsUserSpy>();
+        AnalyticsService.Instance.GetComponent<CompositeAnalyticsSource>().Sources = new IAnalyticsSource[] { analytics };
+        var achievements = AchievementsService.Instance.gameObject.AddComponent<AchievementsUserSpy>();
+        AchievementsService.Instance.GetComponent<CompositeAchievementsSource>().Sources = new IAchievementsSource[] { achievements };
+
+        AnalyticsService.RefreshInitialize();
+        AchievementsService.RefreshInitialize();
+
+        Assert.Equal(SystemInfo.deviceUniqueIdentifier, analytics.User.ID);
+        Assert.Equal(Application.platform, analytics.User.Platform);
+        Assert.Equal(SystemInfo.deviceUniqueIdentifier, achievements.User.ID);
     }
 }
