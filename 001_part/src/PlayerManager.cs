@@ -93,7 +93,7 @@ public class PlayerManager : MonoBehaviour
 
     private void OnDisable()
     {
-        _disposable?.Dispose();
+        _disposable?.Clear();
         
         ReInput.ControllerDisconnectedEvent -= OnControllerDisconnectEvent;
     }

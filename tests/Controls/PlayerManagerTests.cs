@@ -78,4 +78,19 @@ public class PlayerManagerTests : Host
 
         Assert.Equal(PlayerManager.Hero.RacketGirl, players.GetHeroControllerByPlayer(1).Hero);
     }
+
+    [Fact]
+    public void DisabledAndEnabledAgain_TheManagerStillStopsInputWhenNoPlayerIsAlive()
+    {
+        LevelMediator.CreateLevel(LevelLayout.Build().Level);
+        EngineLoop.Run(0.5f);
+        var players = Listen(Object.FindObjectOfType<PlayerManager>());
+        players.enabled = false;
+        players.enabled = true;
+
+        players.AnyPlayerAlive.SetValue(false);
+        Press(0, "Pause");
+
+        Assert.Empty(_paused);
+    }
 }
