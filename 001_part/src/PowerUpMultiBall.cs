@@ -41,7 +41,7 @@ public class PowerUpMultiBall : PowerUp
             newBall.DestroyOnDamage = false;
             
             //Does a simple strategy for the new balls to go in opposite directions
-            newBall.Shot(new Vector2(Mathf.Abs(speed.x), speed.y), float.MinValue);
+            newBall.Shot(new Vector2(Mathf.Abs(speed.x), -speed.y), float.MinValue);
         }          
         // Waits a frame before destroying the power-up.
         yield return null;

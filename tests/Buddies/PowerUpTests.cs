@@ -105,15 +105,15 @@ public class PowerUpTests : Host
         Drop(capsule, "life");
         Assert.Equal(2, _hero.GetDamageableBehaviour().Hp);
 
-        // Multi-ball copies each ball the hero struck, mirrored to fly right.
+        // Multi-ball copies each ball the hero struck, flying right and mirrored up or down.
         var ball = Object.Instantiate(BulletsLayout.Bullet<BulletBall>(), new Vector3(0f, 3f, 0f), Quaternion.identity);
-        ball.Shot(new Vector2(-2f, 1f));
+        ball.Shot(new Vector2(2f, 1f));
         ball.StrikeBehaviour.SetFromHero(true, _hero.gameObject);
         Drop(capsule, "bomb");
         Drop(capsule, "multi");
         EngineLoop.Run(0.6f);
         var copy = BulletManager.GetBalls().Single(b => b != ball);
-        Assert.Equal(27f, BulletsLayout.Angle(copy.GetSpeed()));
+        Assert.Equal(-27f, BulletsLayout.Angle(copy.GetSpeed()));
         Assert.Equal(_used.OrderBy(id => id), _finished.OrderBy(id => id));
     }
 }
