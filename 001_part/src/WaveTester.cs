@@ -74,8 +74,8 @@ public class WaveTester : MonoBehaviour
         _objects.Start();
 
         _currentDelay = _delayInWaves;
-        _creatingWave = false;
         yield return new WaitForSeconds(_delayInWaves);
+        _creatingWave = false;
         if (_spawnQueue.Count > 0)
             StartCoroutine(TryCreateWave());
     }

@@ -179,4 +179,17 @@ public class WaveTests : Host
         Assert.True(EngineLoop.RunUntil(() => Members().Count == 0, 5f));
         Assert.True(EngineLoop.RunUntil(() => Members().Count == 2, 1f));
     }
+
+    [Fact]
+    public void WaveTester_AWaveEndingEarlyStartsNoWaveAgainWhileTheNextIsDue()
+    {
+        var tester = Make<WaveTester>();
+        tester.Data = new[] { Wave(), Wave() };
+        Set(tester, "_delayInWaves", 1f);
+        EngineLoop.Run(0.1f);
+        Members().ForEach(x => x.GetComponent<WorldObject>().ForceDestroy());
+
+        EngineLoop.Run(2.4f);
+        Assert.Equal(2, Members().Count);
+    }
 }
