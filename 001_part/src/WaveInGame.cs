@@ -21,7 +21,7 @@ public class WaveInGame
     GlobalEventListener _defaultTriggerToLeavEventListener;
 
     /// <summary>
-    /// All tiles are spawned and the start event fires here, but movement begins only in Start.
+    /// All tiles are spawned here, but movement begins, and the start event fires, only in Start.
     /// </summary>
     public WaveInGame(WaveData data, WaveSpawnInfo waveSpawnInfo = null)
     {
@@ -84,7 +84,6 @@ public class WaveInGame
                     Destroy();
             });
         }
-        OnStartEvent.Trigger();
     }
 
     /// <summary>
@@ -133,8 +132,7 @@ public class WaveInGame
             }
             waveObject.StartWaveLogic();
         }
-        // Fires once more now that callers have registered, on top of the one fired in the
-        // constructor.
+        // Fires once, now that callers have registered.
         OnStartEvent.Trigger();
     }
 

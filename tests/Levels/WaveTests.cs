@@ -63,8 +63,9 @@ public class WaveTests : Host
     {
         var leave = Asset<GlobalEvent>();
         var entry = new WaveSpawnInfo { BlockTime = true, WaveData = Wave(leave), OnUnSpawnWave = Asset<GlobalEvent>() };
-        int unspawned = 0, finished = 0;
+        int unspawned = 0, started = 0, finished = 0;
         entry.OnUnSpawnWave.AfterExecute.Register(info => unspawned++);
+        entry.WaveData.OnStartEvent.Register(data => started++);
         entry.WaveData.OnFinishEvent.Register(data => finished++);
         var progress = Make<GameTimeProgressController>();
         progress.AddGameTimeProgressList(LevelLayout.Timeline(entry).GetProgressObjects());
@@ -74,6 +75,7 @@ public class WaveTests : Host
         Members().ForEach(x => x.GetComponent<WorldObject>().ForceDestroy());
         EngineLoop.Run(0.1f);
         Assert.Equal(1, unspawned);
+        Assert.Equal(1, started);
         Assert.False(progress.IsRunning());
 
         entry.WaveData.CreateInGameWave().Start();
