@@ -30,8 +30,8 @@ public class MoveToTargetBehaviour : MonoBehaviour
 
     private IEnumerator ProcessMove()
     {
-        // Only exact equality stops it, so the object may keep moving across the target.
-        if (Vector2.Distance(_target.position, transform.position) > 0)
+        // Within 0.1 units of the target the motor stops and the chain ends.
+        if (Vector2.Distance(_target.position, transform.position) > 0.1f)
         {
             Vector2 moveDirection = (_target.transform.position - transform.position).normalized;
             _motor.Move(moveDirection);
@@ -39,6 +39,10 @@ public class MoveToTargetBehaviour : MonoBehaviour
             // Each pass starts a new coroutine rather than looping; Stop's StopAllCoroutines ends
             // the chain.
             StartCoroutine(ProcessMove());
+        }
+        else
+        {
+            _motor.Stop();
         }
     }
 

@@ -50,10 +50,10 @@ public class MoveTests : Host
     }
 
     [Fact]
-    public void MoveToTargetWalksToItsTargetUntilStopped()
+    public void MoveToTargetWalksToItsTargetAndStopsThere()
     {
         var target = new GameObject("Target").transform;
-        target.position = new Vector3(3f, 0f, 0f);
+        target.position = new Vector3(3.01f, 0f, 0f);
         var move = Mover<MoveToTargetBehaviour>(Vector3.zero);
         Set(move, "_target", target);
         Set(move, "_moveSpeed", 2f);
@@ -63,12 +63,14 @@ public class MoveTests : Host
         EngineLoop.Run(1f);
         Assert.Equal(2f, move.transform.position.x, 1);
         EngineLoop.Run(1f);
-        Assert.Equal(3f, move.transform.position.x, 1);
+        var arrived = move.transform.position.x;
+        Assert.InRange(arrived, 2.91f, 3.01f);
+        Assert.True(move.GetComponent<Motor2D>().IsStopped());
 
         move.Stop();
         target.position = Vector3.zero;
         EngineLoop.Run(0.5f);
-        Assert.Equal(3f, move.transform.position.x, 1);
+        Assert.Equal(arrived, move.transform.position.x);
     }
 
     [Fact]
